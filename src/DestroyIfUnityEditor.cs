@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DestroyIfUnityEditor : MonoBehaviour
+{
+    private void Start()
+    {
+#if UNITY_EDITOR
+        Destroy(gameObject);
+#endif
+    }
+}

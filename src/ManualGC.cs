@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ManualGC : MonoBehaviour
+{
+	public void CollectGC()
+	{
+		System.GC.Collect();
+	}
+}

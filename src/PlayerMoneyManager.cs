@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class PlayerMoneyManager : MonoBehaviour
+{
+    private void Awake()
+    {
+        PlayerMoney.ChangeValue(MyPlayerPrefs.MoneyValue * Mathf.Pow(1000,
+            MyPlayerPrefs.MoneyNumberLevel));
+        
+        Ticker.Subscribe_OnEveryFiveSecond(OnEveryFiveSeconds_Handler);
+    }
+    private void OnEveryFiveSeconds_Handler(object sender, TimeElapsedEventArgs args)
+    {
+        MyPlayerPrefs.SaveMoney(PlayerMoney.Value);
+    }
+}

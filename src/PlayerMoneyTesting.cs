@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PlayerMoneyTesting : MonoBehaviour
+{
+    public void IncreaseMoney(int value)
+    {
+        PlayerMoney.ChangeValue(value);
+    }
+}
