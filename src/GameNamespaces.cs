@@ -1,0 +1,6 @@
+/*
+ * Namespaces that scripts import and take nothing from.
+ */
+namespace CalmeZaGame { }
+namespace GamePlay { }
+namespace Outfit { }
