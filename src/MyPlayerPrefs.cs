@@ -137,7 +137,7 @@ public static class MyPlayerPrefs
     // SAVE AND LOAD MONEY
     public static void SaveMoney(double _money)
     {
-        PlayerPrefs.SetString(moneyValueKey, _money.ToString_0GC());
+        PlayerPrefs.SetString(moneyValueKey, _money.ToString_0GC(false));
         PlayerPrefs.SetInt(moneyNumberLevelKey, _money.NumberLevel());
         PlayerPrefs.Save();
     }
@@ -151,7 +151,7 @@ public static class MyPlayerPrefs
     // SAVE AND LOAD MONEY PER SECOND
     public static void SaveMoneyPerSecond(double _moneyPerSecond)
     {
-        PlayerPrefs.SetString(moneyPerSecondValueKey, _moneyPerSecond.ToString_0GC());
+        PlayerPrefs.SetString(moneyPerSecondValueKey, _moneyPerSecond.ToString_0GC(false));
         PlayerPrefs.SetInt(moneyPerSecondNumberLevelKey, _moneyPerSecond.NumberLevel());
         PlayerPrefs.Save();
     }
