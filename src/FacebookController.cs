@@ -34,6 +34,8 @@ public class FacebookController : MonoBehaviour
     {
         MyDebug.Log("SUBSCRIBE TO FB INITIALIZED EVENT");
         S_Facebook.Instance.OnFacebookInitialized += Init;
+        // S_Facebook starts the SDK in the loading scene, so it is often ready before this Start.
+        if (FB.IsInitialized) Init();
     }
 
     void Init()
