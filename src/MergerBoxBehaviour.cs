@@ -37,9 +37,6 @@ public class MergerBoxBehaviour : MonoBehaviour
         this.mergerBehaviour.gameObject.SetActive(false);
 
         onMergeArgs.fromSpecialBox = _boxType != BoxType.Normal;
-        onMergeArgs.resultMerger = this.mergerBehaviour.merger;
-        onMergeArgs.CPSValueChange = this.mergerBehaviour.merger.GoldPerSecond;
-        onMergeArgs.resultMergerPosition = mySlot.transform.position;
         OnMergerSpawned += OnMergerSpawnedHandler;
     }
 
@@ -70,6 +67,10 @@ public class MergerBoxBehaviour : MonoBehaviour
     {
         GlobalParticleManager.Instance.PlayMergingParticle(transform.position);
 
+        // Read now: an upgrade may have replaced the merger, and a swap the slot, since Initialise.
+        onMergeArgs.resultMerger = mergerBehaviour.merger;
+        onMergeArgs.CPSValueChange = mergerBehaviour.merger.GoldPerSecond;
+        onMergeArgs.resultMergerPosition = mySlot.transform.position;
         mySlot.SpawnMergerFromBox(mergerBehaviour.gameObject);
         OnMergerSpawned?.Invoke(this, onMergeArgs);
         Release();
