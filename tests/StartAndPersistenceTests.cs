@@ -24,7 +24,7 @@ public class StartAndPersistenceTests
     public void Databases_load_mergers_with_their_art_achievements_and_camera_positions()
     {
         var (output, _) = Start.Play("wait 2.5\nclick Canvas/Bottom/Achievements\nwait 0.1\nshow Canvas/Achievements/List\nshow Camera\n", Start.Done);
-        Assert.Contains("Bag 39 G : 274B G/s : 91.6B", output);
+        Assert.Contains("Bag 39 G : 72.4T G/s : 24.1T", output);
         Assert.DoesNotContain("not found", output);
         Assert.Equal("Canvas/Achievements/List/AchievementListing(Clone)#7/Description \"Get 1 level 39 bags\"",
             output.Shown("Canvas/Achievements/List/AchievementListing(Clone)#7/Description"));
@@ -42,7 +42,7 @@ public class StartAndPersistenceTests
         Assert.StartsWith("World/Mergers/1#1 sprite=bag at (0, 0)", output.Shown("World/Mergers/1#1"));
         Assert.Equal("World/Boxes/Box(Clone) sprite=box_normal at (-2, -2.2)", output.Shown("World/Boxes/Box(Clone)"));
         Assert.Equal("Canvas/Top/Level \"2\"", output.Shown("Canvas/Top/Level"));
-        Assert.Equal("Canvas/Top/MoneyPerSecond \"0.33\"", output.Shown("Canvas/Top/MoneyPerSecond"));
+        Assert.Equal("Canvas/Top/MoneyPerSecond \"1.00\"", output.Shown("Canvas/Top/MoneyPerSecond"));
         Assert.Equal("NORMAL_1", (string)prefs["SLOT_4"]);
     }
 }
