@@ -34,6 +34,9 @@ static class Start
         return (output, saved);
     }
 
+    /// <summary>What the last `show` that began at root printed.</summary>
+    public static string LastShow(this string output, string root) => output.Substring(output.LastIndexOf("\n" + root + " ") + 1);
+
     /// <summary>The last line that `show` printed for the object at path.</summary>
     public static string Shown(this string output, string path) =>
         output.Split('\n').Select(l => l.TrimEnd('\r')).LastOrDefault(l => l == path || l.StartsWith(path + " "));
