@@ -121,6 +121,8 @@ static class Program
     {
         if (!go.activeInHierarchy) { Console.WriteLine(path + " (inactive)"); return; }
         var parts = new List<string>();
+        var turned = go.transform.localEulerAngles;
+        if (turned != Vector3.zero) parts.Add($"turned {turned}");
         foreach (var c in go.components)
         {
             switch (c)
@@ -139,6 +141,7 @@ static class Program
                 case ParticleSystem p: parts.Add($"particle plays={p.plays}"); break;
                 case AudioSource s when s.played.Count > 0: parts.Add($"sound={s.played.Last()} ({s.played.Count})"); break;
                 case Light: parts.Add("light"); break;
+                case CursorController: parts.Add($"at {(Vector2)go.transform.position}"); break;
                 case MonoBehaviour m:
                     foreach (var f in m.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
                         if (f.GetValue(m) is AudioMixer mixer)

@@ -35,7 +35,8 @@ static class Start
     }
 
     /// <summary>What the last `show` that began at root printed.</summary>
-    public static string LastShow(this string output, string root) => output.Substring(output.LastIndexOf("\n" + root + " ") + 1);
+    public static string LastShow(this string output, string root) =>
+        output.Substring(Math.Max(output.LastIndexOf("\n" + root + " "), output.LastIndexOf("\n" + root + "\n")) + 1);
 
     /// <summary>The last line that `show` printed for the object at path.</summary>
     public static string Shown(this string output, string path) =>

@@ -33,7 +33,7 @@ namespace UnityEngine
         public bool Equals(Vector2 o) => this == o;
         public override bool Equals(object o) => o is Vector2 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => $"({x:0.##}, {y:0.##})";
+        public override string ToString() => $"({x + 0f:0.##}, {y + 0f:0.##})";
     }
 
     public struct Vector3 : IEquatable<Vector3>
@@ -70,7 +70,7 @@ namespace UnityEngine
         public bool Equals(Vector3 o) => this == o;
         public override bool Equals(object o) => o is Vector3 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
+        public override string ToString() => $"({x + 0f:0.##}, {y + 0f:0.##}, {z + 0f:0.##})";
     }
 
     public struct Quaternion
