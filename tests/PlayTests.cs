@@ -115,7 +115,7 @@ public class PlayTests
     {
         var (output, prefs) = Start.Play("wait 3\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.3\nshow Canvas/Stars\nwait 1.5\nshow Canvas/Top\nshow World/Shelf3\nshow Camera\n",
             Prefs(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1", EXPERIENCE = 34, HIGHEST_MERGER = 2 }));
-        Assert.Equal("Canvas/Stars/Star1 image=star", output.Shown("Canvas/Stars/Star1"));
+        Assert.Equal("Canvas/Stars/Star1 turned (0, 0, 84) image=star", output.Shown("Canvas/Stars/Star1"));
         Assert.Equal("Canvas/Top/Level \"2\"", output.Shown("Canvas/Top/Level"));
         Assert.Equal("Canvas/Top/Experience \"1 / 50\"", output.Shown("Canvas/Top/Experience"));
         Assert.Equal("Canvas/Top/LevelUp \"Level up!\"", output.Shown("Canvas/Top/LevelUp"));
