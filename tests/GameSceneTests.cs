@@ -9,6 +9,8 @@ using Xunit;
 [Collection("Engine")]
 public class GameSceneTests
 {
+    static GameObject Outline(MergerBehavior merger) => merger.transform.Cast<Transform>().Single().gameObject;
+
     [Fact]
     public void Spawn_merger_puts_a_merger_on_an_open_slot_and_dragging_highlights_its_equals()
     {
@@ -27,7 +29,7 @@ public class GameSceneTests
             Assert.Equal(perSecond + 5, PlayerMoneyPerSecond.Value, 3);
             var pool = Host.Roots.Single(r => r.name == "World").transform.Cast<Transform>().Single(t => t.name == "Mergers");
             var mergers = pool.Cast<Transform>().Select(t => t.GetComponent<MergerBehavior>())
-                .Where(m => m.isActiveAndEnabled && m.merger.level == 3).ToList();
+                .Where(m => m.gameObject.activeInHierarchy && m.merger.level == 3).ToList();
             Assert.Equal(2, mergers.Count);
 
             var picked = mergers.First(m => m.transform.position == new Vector3(-2, 0, 0));
@@ -36,11 +38,11 @@ public class GameSceneTests
             InProcess.Frames(1);
             Host.SetTouch(Camera.main.WorldToScreenPoint(new Vector3(0, 1, 0)), TouchPhase.Moved);
             InProcess.Frames(1);
-            Assert.True(other.transform.GetChild(0).gameObject.activeSelf);
-            Assert.False(picked.transform.GetChild(0).gameObject.activeSelf);
+            Assert.True(Outline(other).activeSelf);
+            Assert.False(Outline(picked).activeSelf);
             Host.SetTouch(Camera.main.WorldToScreenPoint(new Vector3(0, 1, 0)), TouchPhase.Ended);
             InProcess.Frames(1);
-            Assert.False(other.transform.GetChild(0).gameObject.activeSelf);
+            Assert.False(Outline(other).activeSelf);
         }
         finally
         {

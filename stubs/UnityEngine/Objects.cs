@@ -17,7 +17,7 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+        internal int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         static bool Dead(Object o) => o is null || o.destroyed;
         public static implicit operator bool(Object o) => !Dead(o);
@@ -100,8 +100,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public T GetComponentInChildren<T>() =>
-            GetComponent<T>() is T t && t != null ? t : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(x => x != null);
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -131,7 +129,6 @@ namespace UnityEngine
             get => enabledFlag;
             set { if (enabledFlag == value) return; enabledFlag = value; Engine.Sync(gameObject); }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -156,11 +153,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine c)
         {
             if (c != null) Engine.EndCoroutine(c, false);
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in coroutines.ToList()) Engine.EndCoroutine(c, false);
         }
 
         public void Invoke(string methodName, float time) =>
