@@ -1,23 +1,29 @@
 /*
- * The game scene built by the start, loaded in this process, for what a caller or a held touch
- * reaches and the commands cannot: ShelfController.SpawnMerger and the highlight while dragging.
+ * The game scene built by the start, loaded in this process, for what a caller, a held touch or a
+ * paid store reaches and the start's commands cannot: ShelfController.SpawnMerger, the highlight
+ * and cursor while dragging, and a store purchase shortening the idle box.
  */
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
 public class GameSceneTests
 {
+    static GameObject At(string path) => path.Split('/').Skip(1).Aggregate(Host.Roots.Single(r => r.name == path.Split('/')[0]).transform,
+        (parent, name) => parent.Cast<Transform>().First(t => t.name == name)).gameObject;
+
     static GameObject Outline(MergerBehavior merger) => merger.transform.Cast<Transform>().Single().gameObject;
 
     [Fact]
-    public void Spawn_merger_puts_a_merger_on_an_open_slot_and_dragging_highlights_its_equals()
+    public void Spawn_merger_dragging_highlights_and_a_paid_faster_box_shorten_the_game()
     {
         InProcess.Ready();
         PlayerPrefs.SetInt("MERGE_TUTORIAL_DONE", 1);
         PlayerPrefs.SetInt("BUY_MERGER_TUTORIAL_DONE", 1);
         PlayerPrefs.SetString("SLOT_1", "MERGER_3");
+        if (Purchaser.Instance == null) new GameObject("Purchaser").AddComponent<Purchaser>();
         Host.RegisterScene(Scenes.GameScene, Scenes.BuildGame);
         Host.RegisterScene("Empty", () => { });
         Host.LoadScene(Scenes.GameScene);
@@ -27,25 +33,38 @@ public class GameSceneTests
             double perSecond = PlayerMoneyPerSecond.Value;
             Assert.True(ShelfController.Instance.SpawnMerger(3));
             Assert.Equal(perSecond + 5, PlayerMoneyPerSecond.Value, 3);
-            var pool = Host.Roots.Single(r => r.name == "World").transform.Cast<Transform>().Single(t => t.name == "Mergers");
-            var mergers = pool.Cast<Transform>().Select(t => t.GetComponent<MergerBehavior>())
+            var mergers = At("World/Mergers").transform.Cast<Transform>().Select(t => t.GetComponent<MergerBehavior>())
                 .Where(m => m.gameObject.activeInHierarchy && m.merger.level == 3).ToList();
             Assert.Equal(2, mergers.Count);
 
             var picked = mergers.First(m => m.transform.position == new Vector3(-2, 0, 0));
             var other = mergers.Single(m => m != picked);
+            var cursor = At("Canvas/Cursor").GetComponent<Image>();
             Host.SetTouch(Camera.main.WorldToScreenPoint(picked.transform.position), TouchPhase.Began);
             InProcess.Frames(1);
+            Assert.Equal("cursor_down", cursor.sprite.name);
+            Assert.False(Cursor.visible);
             Host.SetTouch(Camera.main.WorldToScreenPoint(new Vector3(0, 1, 0)), TouchPhase.Moved);
             InProcess.Frames(1);
             Assert.True(Outline(other).activeSelf);
             Assert.False(Outline(picked).activeSelf);
             Host.SetTouch(Camera.main.WorldToScreenPoint(new Vector3(0, 1, 0)), TouchPhase.Ended);
             InProcess.Frames(1);
+            Host.SetTouch(null);
             Assert.False(Outline(other).activeSelf);
+            Assert.Equal("cursor_up", cursor.sprite.name);
+
+            At("Canvas/Upgrades").SetActive(true);
+            UnityEngine.Purchasing.UnityPurchasing.paid = true;
+            At("Canvas/Upgrades/FasterBox/Buy").GetComponent<Button>().onClick.Invoke();
+            InProcess.Frames(2);
+            Assert.Equal(1, MyPlayerPrefs.FasterBoxUpgradeCount);
+            Assert.Equal("A box every 2.5 seconds", At("Canvas/Upgrades/FasterBox/Description").GetComponent<Text>().text);
+            Assert.Equal("5", At("Canvas/Bottom/IdleBox/Time").GetComponent<Text>().text);
         }
         finally
         {
+            UnityEngine.Purchasing.UnityPurchasing.paid = false;
             Host.SetTouch(null);
             Host.LoadScene("Empty");
         }

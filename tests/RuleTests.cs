@@ -74,7 +74,7 @@ public class RuleTests
 
     [Theory]
     [InlineData(3.456, "3.45")]
-    [InlineData(45.67, "45.6")]
+    [InlineData(99.95, "99.9")]
     [InlineData(999.9, "999")]
     [InlineData(12345, "12.3K")]
     [InlineData(1.23e27, "1.23E+27")]

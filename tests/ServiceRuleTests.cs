@@ -42,36 +42,20 @@ public class ServiceRuleTests
     }
 
     [Fact]
-    public void A_paid_store_purchase_reaches_the_faster_box_upgrade()
-    {
-        if (Purchaser.Instance == null) new GameObject("Purchaser").AddComponent<Purchaser>();
-        var upgrade = InProcess.Make<FasterBoxUpgrade>();
-        var buy = new GameObject("Buy").AddComponent<IapProduct>();
-        InProcess.Frames(3);
-        UnityEngine.Purchasing.UnityPurchasing.paid = true;
-        try
-        {
-            buy.Initialise(upgrade.CurrentIapKey);
-            var printed = InProcess.Printed(() => { buy.BuyProduct(); InProcess.Frames(2); });
-            Assert.Contains("[store] purchase of handbag_fasterbox1 paid", printed);
-            Assert.Contains("ProcessPurchase: PASS. Product: 'handbag_fasterbox1'", printed);
-        }
-        finally { UnityEngine.Purchasing.UnityPurchasing.paid = false; }
-        Assert.Equal(1, MyPlayerPrefs.FasterBoxUpgradeCount);
-        Assert.Equal(Purchaser.ProductKey.FasterBox2, upgrade.CurrentIapKey);
-    }
-
-    [Fact]
     public void Analytics_queue_events_until_set_up_replay_them_every_ten_seconds_and_log_tokens_and_messages()
     {
         var firebase = InProcess.Make<S_Firebase>();
         var printed = InProcess.Printed(() =>
         {
             firebase.LogMergerUnlocked("7");
+            firebase.LogIAPPurchased("bag_pack");
+            firebase.LogRewardedAdsImpression("DOUBLE_GOLD");
+            firebase.LogAchievementUnlocked("ACH2");
             InProcess.Frames(2);
             var initialized = typeof(S_Firebase).GetField("firebaseInitialized", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.True(SpinWait.SpinUntil(() => (bool)initialized.GetValue(firebase), 10000));
             firebase.LogAchievementUnlocked("ACH1");
+            firebase.LogIAPPurchased("handbag_fasterbox1");
             InProcess.Frames(301);
             FirebaseMessaging.Receive("token-1");
             FirebaseMessaging.Receive(new FirebaseMessage
@@ -83,8 +67,12 @@ public class ServiceRuleTests
         var lines = printed.Split('\n').Select(l => l.Trim()).ToList();
         Assert.Contains("Fire Base Initialize FAIL!, fail to log Merger Unlocked Event", lines);
         Assert.True(lines.IndexOf("[firebase] event unlock_achievement_ACH1") < lines.IndexOf("[firebase] event unlock_bag_7"));
+        Assert.True(lines.IndexOf("[firebase] event iap_purchased_handbag_fasterbox1") < lines.IndexOf("[firebase] event unlock_bag_7"));
+        Assert.Equal(new[] { "unlock_bag_7", "iap_purchased_bag_pack", "rewarded_ads_impression_DOUBLE_GOLD", "unlock_achievement_ACH2" },
+            lines.SkipWhile(l => l != "[firebase] event unlock_bag_7").Where(l => l.StartsWith("[firebase] event")).Take(4).Select(l => l.Substring(17)));
         Assert.Contains("Received Registration Token: token-1", lines);
         Assert.Contains("notification title: Sale", lines);
+        Assert.Contains("notification body: Bags half price", lines);
         Assert.Contains("from: news", lines);
         Assert.Contains("link: https://example.com/sale", lines);
         Assert.Contains("-bag: 7", lines);
@@ -164,7 +152,9 @@ public class ServiceRuleTests
 
         var cameras = InProcess.Make<CameraPositionDatabase>("jsonDataFileName", "CameraPositions");
         Assert.Same(cameras.datas[36].data_16_9, cameras.GetCameraPositionData_16_9(50));
-        Assert.Equal(new Vector3(0, -1.6f, -10), cameras.GetCameraPositionData_4_3(1).pos);
+        Assert.Same(cameras.datas[36].data_19_5_9, cameras.GetCameraPositionData_19_5_9(50));
+        Assert.Same(cameras.datas[36].data_4_3, cameras.GetCameraPositionData_4_3(50));
+        Assert.Equal(new Vector3(0, -1.3f, -10), cameras.GetCameraPositionData_4_3(1).pos);
         Assert.Null(cameras.GetCameraPositionData_19_5_9(0));
 
         var none = InProcess.Make<MergerDatabase>("jsonDataFileName", "Missing");

@@ -17,14 +17,18 @@ public class ServiceTests
     [Fact]
     public void Sound_toggles_save_the_mute_and_set_the_mixer_which_the_next_start_applies()
     {
-        var first = Start.Play("wait 2.5\nshow Managers\nclick Canvas/Top/Settings\nwait 0.1\nclick Canvas/Settings/MuteMusic\nshow Managers\nshow Canvas/Settings/MuteMusic\n", Start.Done);
+        var first = Start.Play("wait 2.5\nshow Managers\nclick Canvas/Top/Settings\nwait 0.1\nclick Canvas/Settings/MuteMusic\nshow Managers\n"
+            + "click Canvas/Settings/MuteSound\nclick Canvas/Settings/MuteSound\n", Start.Done);
         Assert.Contains("Managers mixer bgmVolume=0 sfxVolume=0", first.Output);
-        Assert.Equal("Managers mixer bgmVolume=-80 sfxVolume=0", first.Output.Shown("Managers"));
+        Assert.Contains("Managers mixer bgmVolume=-80 sfxVolume=0", first.Output);
         Assert.Equal(1, (int)first.Prefs["BGM_MUTED"]);
+        Assert.Equal(0, (int)first.Prefs["SFX_MUTED"]);
 
-        var next = Start.Play("wait 2.5\nshow Managers\nclick Canvas/Top/Settings\nwait 0.1\nshow Canvas/Settings/MuteMusic\n", first.Prefs);
-        Assert.Equal("Managers mixer bgmVolume=-80 sfxVolume=0", next.Output.Shown("Managers"));
+        first.Prefs["SFX_MUTED"] = 1;
+        var next = Start.Play("wait 2.5\nshow Managers\nclick Canvas/Top/Settings\nwait 0.1\nshow Canvas/Settings\n", first.Prefs);
+        Assert.Equal("Managers mixer bgmVolume=-80 sfxVolume=-80", next.Output.Shown("Managers"));
         Assert.Equal("Canvas/Settings/MuteMusic image=toggle toggle on", next.Output.Shown("Canvas/Settings/MuteMusic"));
+        Assert.Equal("Canvas/Settings/MuteSound image=toggle toggle on", next.Output.Shown("Canvas/Settings/MuteSound"));
     }
 
     [Fact]
@@ -74,7 +78,7 @@ public class ServiceTests
     public void Screenshot_asks_for_permission_first_then_hides_the_bars_flashes_saves_and_restores()
     {
         var (output, _) = Start.Play("wait 2.5\nclick Canvas/Top/Screenshot\nclick Canvas/Top/Screenshot\nshow Canvas/Top\nshow Canvas/Watermark\nwait 0.04\n"
-            + "show Canvas/Flash\nwait 0.4\nshow Canvas/Flash\nshow Canvas/Watermark\nshow Canvas/Top/Level\n", Start.Done);
+            + "show Canvas/Flash\nwait 0.4\nshow Canvas/Flash\nshow Canvas/Watermark\nshow Canvas/Top/Level\nshow Canvas/Tutorial\n", Start.Done);
         Assert.Contains("[gallery] permission granted", output);
         Assert.Contains("Canvas/Top (inactive)", output);
         Assert.Contains("Canvas/Watermark \"Made with Merge\"", output);
@@ -83,17 +87,17 @@ public class ServiceTests
         Assert.Equal("Canvas/Flash (inactive)", output.Shown("Canvas/Flash"));
         Assert.Equal("Canvas/Watermark (inactive)", output.Shown("Canvas/Watermark"));
         Assert.Equal("Canvas/Top/Level \"1\"", output.Shown("Canvas/Top/Level"));
+        Assert.Equal("Canvas/Tutorial (inactive)", output.Shown("Canvas/Tutorial"));
     }
 
     [Theory]
-    [InlineData("1080x1440", "size=5.2")]
-    [InlineData("1080x2340", "size=6.8")]
-    public void Camera_eases_to_the_size_of_the_screen_shape_and_blits_through_the_mask(string screen, string size)
+    [InlineData("1080x1440", "size=5.92 at (0, -0.14, -10)", "size=5.2 at (0, -1.3, -10)")]
+    [InlineData("1080x2340", "size=6.08 at (0, -0.22, -10)", "size=6.8 at (0, -2.1, -10)")]
+    public void Camera_eases_to_the_place_of_the_screen_shape_and_blits_through_the_mask(string screen, string midway, string end)
     {
         var (output, _) = Start.Play("wait 2.2\nshow Camera\nwait 1\nshow Camera\n", Start.Done, screen);
-        Assert.Contains("Camera camera size=", output);
-        Assert.DoesNotContain($"Camera camera {size} at (0, -1.6, -10) blits=3\n", output);
-        Assert.StartsWith($"Camera camera {size} at (0, -1.6, -10) blits=33", output.Shown("Camera"));
+        Assert.Contains($"Camera camera {midway} blits=3\n", output);
+        Assert.StartsWith($"Camera camera {end} blits=33", output.Shown("Camera"));
     }
 
     [Fact]

@@ -22,13 +22,17 @@ public class ShopAndBoostTests
     public void Shop_lists_mergers_from_level_two_locked_until_reached_and_buying_raises_the_price()
     {
         var (output, prefs) = Start.Play($"wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nshow {Listing}#1\nshow {Listing}#2\nshow {Listing}#38\n"
-            + $"click {Listing}#1/Buy\nshow {Listing}#1/Buy/Price\nshow Canvas/Top/Money\nclick {Listing}#1/Buy\nclick Canvas/Shop/Panel/Close\nshow World/Boxes\n",
-            Prefs(new { MONEY_VALUE = "700", HIGHEST_MERGER = 5 }));
+            + $"click {Listing}#1/Buy\nclick Canvas/Dev/Money\nshow {Listing}#1/Buy\nclick {Listing}#1/Buy\nshow {Listing}#1/Buy/Price\nshow Canvas/Top/Money\n"
+            + "click Canvas/Shop/Panel/Close\nshow World/Boxes\n", Prefs(new { MONEY_VALUE = "300", HIGHEST_MERGER = 5 }));
+        Assert.Contains($"{Listing}#1/Icon image=bag", output);
+        Assert.Contains($"{Listing}#1/Buy image=button_disabled button (not interactable)", output);
+        Assert.Contains($"click {Listing}#1/Buy ignored: not interactable", output);
+        Assert.Equal($"{Listing}#1/Buy image=button button", output.Shown($"{Listing}#1/Buy"));
         Assert.Contains($"{Listing}#1/Buy/Price \"350\"", output);
         Assert.Equal($"{Listing}#2/Locked \"Locked\"", output.Shown($"{Listing}#2/Locked"));
         Assert.Equal($"{Listing}#38/Locked \"Locked\"", output.Shown($"{Listing}#38/Locked"));
         Assert.Equal($"{Listing}#1/Buy/Price \"402\"", output.Shown($"{Listing}#1/Buy/Price"));
-        Assert.Equal("Canvas/Top/Money \"350\"", output.Shown("Canvas/Top/Money"));
+        Assert.Equal("Canvas/Top/Money \"999K\"", output.Shown("Canvas/Top/Money"));
         Assert.Equal("World/Boxes/Box(Clone) sprite=box_normal at (0, 0)", output.Shown("World/Boxes/Box(Clone)"));
         Assert.Equal(1, (int)prefs["SHOP_2"]);
         Assert.Equal(1, (int)prefs["ACHIEVEMENT_ACHIEVED_COUNT_ACH3"]);
@@ -38,10 +42,15 @@ public class ShopAndBoostTests
     [Fact]
     public void Better_box_waits_for_a_high_enough_bag_then_costs_gold_and_lifts_the_old_level()
     {
-        const string open = "wait 2.5\nclick Canvas/Bottom/Upgrades\nwait 0.1\nshow Canvas/Upgrades/BetterBox\n";
-        var locked = Start.Play(open, Prefs(new { MONEY_VALUE = "6.00", MONEY_ALPHABET_LVL = 2 }));
-        Assert.Equal("Canvas/Upgrades/BetterBox/Locked \"Reach Level 5 bag to upgrade\"", locked.Output.Shown("Canvas/Upgrades/BetterBox/Locked"));
-        Assert.Null(locked.Output.Shown("Canvas/Upgrades/BetterBox/Buy"));
+        const string open = "wait 2.5\nclick Canvas/Bottom/Upgrades\nwait 0.1\nshow Canvas/Upgrades\n";
+        var poor = Start.Play(open, Prefs(new { MONEY_VALUE = "1.00", MONEY_ALPHABET_LVL = 2, HIGHEST_MERGER = 5, FASTER_BOX_UPGRADE = 2 }));
+        Assert.Equal("Canvas/Upgrades/BetterBox/Buy image=button_gold_off button (not interactable)", poor.Output.Shown("Canvas/Upgrades/BetterBox/Buy"));
+        Assert.Equal("Canvas/Upgrades/FasterBox/Buy/Cost \"MAXED\"", poor.Output.Shown("Canvas/Upgrades/FasterBox/Buy/Cost"));
+        Assert.Equal("Canvas/Upgrades/FasterBox/Description \"A box every 2.5 seconds\"", poor.Output.Shown("Canvas/Upgrades/FasterBox/Description"));
+        var maxed = Start.Play(open, Prefs(new { BETTER_BOX_UPGRADE = 33 }));
+        Assert.Equal("Canvas/Upgrades/BetterBox/Buy/Cost \"MAXED\"", maxed.Output.Shown("Canvas/Upgrades/BetterBox/Buy/Cost"));
+        Assert.Equal("Canvas/Upgrades/BetterBox/Description \"New boxes hold level 34 bags\"", maxed.Output.Shown("Canvas/Upgrades/BetterBox/Description"));
+        Assert.Null(maxed.Output.Shown("Canvas/Upgrades/BetterBox/Locked"));
 
         var (output, prefs) = Start.Play(open + "click Canvas/Upgrades/BetterBox/Buy\nwait 0.5\nshow Canvas/Upgrades/BetterBox\nshow Canvas/Top/Money\n"
             + "click Canvas/Upgrades/Close\nshow World/Mergers\n",
@@ -62,6 +71,7 @@ public class ShopAndBoostTests
             + "click Canvas/Upgrades/Close\nclick Canvas/Top/Settings\nclick Canvas/Settings/Restore\n", Start.Done);
         Assert.Contains("[store] initialised with 34 products", output);
         Assert.Equal("Canvas/Upgrades/FasterBox/Buy image=button_store button", output.Shown("Canvas/Upgrades/FasterBox/Buy"));
+        Assert.Equal("Canvas/Upgrades/FasterBox/Buy/Cost \"\"", output.Shown("Canvas/Upgrades/FasterBox/Buy/Cost"));
         Assert.Contains("[store] purchase of handbag_fasterbox1 declined", output);
         Assert.Contains("OnPurchaseFailed: FAIL. Product: 'handbag_fasterbox1', PurchaseFailureReason: PaymentDeclined", output);
         Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = LinuxPlayer", output);
@@ -82,15 +92,24 @@ public class ShopAndBoostTests
         Assert.DoesNotContain("Canvas/Bottom/Shop/FreeGift", output.LastShow("Canvas/Bottom/Shop"));
         Assert.Equal("World/Boxes/Box(Clone) sprite=box_free at (0, 0)", output.Shown("World/Boxes/Box(Clone)"));
         Assert.Equal("FREE_6", (string)prefs["SLOT_2"]);
+        Assert.InRange((Date(prefs["FREE_GIFT_AVAILABLE_TIME"]) - DateTime.UtcNow).TotalMinutes, 9, 10);
     }
 
+    static DateTime Date(JToken saved) => DateTime.Parse((string)saved, CultureInfo.InvariantCulture);
+
     [Fact]
-    public void Free_gift_waits_the_short_initial_cooldown_during_the_tutorial_and_is_kept_when_the_shelf_is_full()
+    public void Free_gift_waits_the_short_initial_cooldown_in_the_tutorial_comes_back_when_due_and_is_kept_when_the_shelf_is_full()
     {
         var before = DateTime.UtcNow;
         var tutorial = Start.Play("wait 2.5\n");
-        var due = DateTime.Parse((string)tutorial.Prefs["FREE_GIFT_AVAILABLE_TIME"], CultureInfo.InvariantCulture);
-        Assert.InRange((due - before).TotalSeconds, 25, 35);
+        Assert.InRange((Date(tutorial.Prefs["FREE_GIFT_AVAILABLE_TIME"]) - before).TotalSeconds, 25, 35);
+
+        var due = Start.Play("wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nshow Canvas/Shop/Panel/FreeGift\nshow Canvas/Bottom/Shop/FreeGift\n",
+            Prefs(new { FREE_GIFT_AVAILABLE_TIME = before.AddMinutes(-1).ToString(CultureInfo.InvariantCulture) }));
+        Assert.Equal("Canvas/Shop/Panel/FreeGift image=gift_button button", due.Output.Shown("Canvas/Shop/Panel/FreeGift"));
+        Assert.Equal("Canvas/Shop/Panel/FreeGift/Timer \"Free Gift!\"", due.Output.Shown("Canvas/Shop/Panel/FreeGift/Timer"));
+        Assert.NotNull(due.Output.Shown("Canvas/Bottom/Shop/FreeGift"));
+        Assert.Equal("ACTIVE", (string)due.Prefs["FREE_GIFT_AVAILABLE_TIME"]);
 
         var (output, prefs) = Start.Play("wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nclick Canvas/Shop/Panel/FreeGift\nshow Canvas/ShelfFull/Panel/Text\nshow Canvas/Shop/Panel/FreeGift/Timer\n",
             Prefs(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_2", SLOT_3 = "MERGER_3", SLOT_4 = "MERGER_4", SLOT_5 = "MERGER_5", SLOT_6 = "MERGER_6" }));
@@ -108,10 +127,11 @@ public class ShopAndBoostTests
         Assert.Contains("[firebase] event rewarded_ads_impression_DOUBLE_GOLD", output);
         Assert.Equal("Canvas/DoubleGold/Title \"Double gold is on!\"", output.Shown("Canvas/DoubleGold/Title"));
         Assert.Equal("Canvas/DoubleGold/Timer \"04:59\"", output.Shown("Canvas/DoubleGold/Timer"));
+        Assert.Equal("Canvas/DoubleGold/Bar image=bar fill=1.00", output.Shown("Canvas/DoubleGold/Bar"));
         Assert.DoesNotContain("Canvas/DoubleGold/Watch", output.LastShow("Canvas/DoubleGold"));
         Assert.Equal("Canvas/Bottom/DoubleGold image=double_gold_on button", output.Shown("Canvas/Bottom/DoubleGold"));
         Assert.Equal("Canvas/Top/MoneyPerSecond \"2.00\"", output.Shown("Canvas/Top/MoneyPerSecond"));
-        Assert.NotEqual("INACTIVE", (string)prefs["DOUBLE_GOLD_BUFF_END_TIME"]);
+        Assert.InRange((Date(prefs["DOUBLE_GOLD_BUFF_END_TIME"]) - DateTime.UtcNow).TotalMinutes, 4, 5);
     }
 
     [Fact]

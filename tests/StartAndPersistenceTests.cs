@@ -34,15 +34,19 @@ public class StartAndPersistenceTests
     [Fact]
     public void A_restart_restores_the_shelves_and_the_player_state()
     {
-        var first = Start.Play("wait 13\ntap World/Shelf1/Slot2\nwait 10\nclick Canvas/Dev/Level\nwait 1\n", Start.Done);
+        var prefs0 = Start.Done;
+        prefs0["SLOT_6"] = "SURPRISE_4";
+        var first = Start.Play("wait 13\ntap World/Shelf1/Slot2\nwait 10\nclick Canvas/Dev/Level\nwait 1\n", prefs0);
         Assert.Equal("MERGER_1", (string)first.Prefs["SLOT_2"]);
-        Assert.Equal("NORMAL_1", (string)first.Prefs["SLOT_4"]);
+        Assert.Equal("NORMAL_1", (string)first.Prefs["SLOT_3"]);
+        Assert.Equal("SURPRISE_4", (string)first.Prefs["SLOT_6"]);
 
         var (output, prefs) = Start.Play("wait 2.5\nshow World/Mergers\nshow World/Boxes\nshow Canvas/Top\n", first.Prefs);
         Assert.StartsWith("World/Mergers/1#1 sprite=bag at (0, 0)", output.Shown("World/Mergers/1#1"));
-        Assert.Equal("World/Boxes/Box(Clone) sprite=box_normal at (-2, -2.2)", output.Shown("World/Boxes/Box(Clone)"));
+        Assert.Equal("World/Boxes/Box(Clone)#1 sprite=box_normal at (2, 0)", output.Shown("World/Boxes/Box(Clone)#1"));
+        Assert.Equal("World/Boxes/Box(Clone)#2 sprite=box_surprise at (2, -2.2)", output.Shown("World/Boxes/Box(Clone)#2"));
         Assert.Equal("Canvas/Top/Level \"2\"", output.Shown("Canvas/Top/Level"));
         Assert.Equal("Canvas/Top/MoneyPerSecond \"1.00\"", output.Shown("Canvas/Top/MoneyPerSecond"));
-        Assert.Equal("NORMAL_1", (string)prefs["SLOT_4"]);
+        Assert.Equal("NORMAL_1", (string)prefs["SLOT_3"]);
     }
 }
