@@ -381,7 +381,7 @@ public class AdMobService : MonoBehaviour
             lastRequestedRewardedAdCaseId = _caseId;
             RequestRewardBasedVideoAd(_caseId);
         }
-        else if (failedToLoad)
+        else if (failedToLoad || !rewardBasedVideoAd.IsLoaded())
         {
             RequestRewardBasedVideoAd(_caseId);
         }
