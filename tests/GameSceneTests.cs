@@ -1,9 +1,12 @@
 /*
  * The game scene built by the start, loaded in this process, for what a caller, a held touch or a
- * paid store reaches and the start's commands cannot: ShelfController.SpawnMerger, the highlight
- * and cursor while dragging, and a store purchase shortening the idle box.
+ * paid store or the real clock reach and the start's commands cannot: ShelfController.SpawnMerger
+ * (and onto a full shelf), the highlight and cursor while dragging, a store purchase shortening
+ * the idle box, and a buff running out while its panel is open.
  */
+using System;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,9 +20,11 @@ public class GameSceneTests
     static GameObject Outline(MergerBehavior merger) => merger.transform.Cast<Transform>().Single().gameObject;
 
     [Fact]
-    public void Spawn_merger_dragging_highlights_and_a_paid_faster_box_shorten_the_game()
+    public void Spawn_merger_drag_highlight_paid_faster_box_and_a_buff_running_out()
     {
         InProcess.Ready();
+        var buffEnd = DateTime.UtcNow.AddSeconds(4);
+        PlayerPrefs.SetString("DOUBLE_GOLD_BUFF_END_TIME", buffEnd.ToString());
         PlayerPrefs.SetInt("MERGE_TUTORIAL_DONE", 1);
         PlayerPrefs.SetInt("BUY_MERGER_TUTORIAL_DONE", 1);
         PlayerPrefs.SetString("SLOT_1", "MERGER_3");
@@ -61,6 +66,19 @@ public class GameSceneTests
             Assert.Equal(1, MyPlayerPrefs.FasterBoxUpgradeCount);
             Assert.Equal("A box every 2.5 seconds", At("Canvas/Upgrades/FasterBox/Description").GetComponent<Text>().text);
             Assert.Equal("5", At("Canvas/Bottom/IdleBox/Time").GetComponent<Text>().text);
+
+            At("Canvas/DoubleGold").SetActive(true);
+            InProcess.Frames(1);
+            Assert.Equal("Double gold is on!", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
+            Thread.Sleep(Math.Max(0, (int)(buffEnd - DateTime.UtcNow).TotalMilliseconds) + 100);
+            InProcess.Frames(1);
+            Assert.Equal("INACTIVE", At("Canvas/DoubleGold/Timer").GetComponent<Text>().text);
+            Assert.Equal(0, At("Canvas/DoubleGold/Bar").GetComponent<Image>().fillAmount);
+            Assert.Equal("Watch an ad for double gold", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
+            Assert.Equal("double_gold", At("Canvas/Bottom/DoubleGold").GetComponent<Image>().sprite.name);
+
+            while (ShelfController.Instance.SpawnMerger(1)) { }
+            Assert.True(At("Canvas/ShelfFull/Panel").activeSelf);
         }
         finally
         {

@@ -69,9 +69,14 @@ public class PlayTests
         Assert.Equal("Canvas/Top/Experience \"4 / 35\"", output.Shown("Canvas/Top/Experience"));
         Assert.Equal(1, (int)prefs["ACHIEVEMENT_ACHIEVED_COUNT_ACH4"]);
 
-        var surprise = Start.Play("wait 3\ntap World/Shelf1/Slot1\nshow Canvas/GiftBox/Panel/Title\nwait 1\nclick Canvas/GiftBox/Panel/Close\nwait 0.1\nshow World/Mergers\n",
+        var twice = Start.Play("wait 3\ntap World/Shelf1/Slot1\nwait 1\nclick Canvas/GiftBox/Panel/Upgrade\nwait 1\nclick Canvas/GiftBox/Panel/Close\nwait 0.5\n"
+            + "tap World/Shelf1/Slot2\nwait 1\nclick Canvas/GiftBox/Panel/Upgrade\nwait 1\nshow Canvas/GiftBox/Panel/Name\n", Prefs(new { SLOT_1 = "FREE_3", SLOT_2 = "FREE_3" }));
+        Assert.Equal("Canvas/GiftBox/Panel/Name \"Bag 4\"", twice.Output.Shown("Canvas/GiftBox/Panel/Name"));
+
+        var surprise = Start.Play("wait 3\ntap World/Shelf1/Slot1\nshow Canvas/GiftBox/Panel\nwait 1\nclick Canvas/GiftBox/Panel/Close\nwait 0.1\nshow World/Mergers\n",
             Prefs(new { SLOT_1 = "SURPRISE_5" }));
         Assert.Equal("Canvas/GiftBox/Panel/Title \"Surprise Box!\"", surprise.Output.Shown("Canvas/GiftBox/Panel/Title"));
+        Assert.Equal("Canvas/GiftBox/Panel/Icon image=box_surprise anim=Open", surprise.Output.Shown("Canvas/GiftBox/Panel/Icon"));
         Assert.StartsWith("World/Mergers/5 sprite=bag at (-2, 0)", surprise.Output.Shown("World/Mergers/5"));
         Assert.Equal(1, (int)surprise.Prefs["ACHIEVEMENT_ACHIEVED_COUNT_ACH4"]);
     }

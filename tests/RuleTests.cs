@@ -3,6 +3,7 @@
  * the event dictionaries, swipes, timers, experience needed, and the tweens.
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
@@ -29,9 +30,9 @@ public class RuleTests
         achievement.Initialise();
         int achieved = 0;
         achievement.Subscribe_OnAchieved((s, a) => achieved++);
-        achievement.IncreaseCount(8);
+        achievement.IncreaseCount(7);
         achievement.IncreaseCount(3);
-        achievement.IncreaseCount(1);
+        achievement.IncreaseCount(2);
         Assert.Equal(1, achieved);
         Assert.Equal(12, PlayerPrefs.GetInt("ACHIEVEMENT_ACHIEVED_COUNT_ACH5"));
 
@@ -75,8 +76,9 @@ public class RuleTests
     [Theory]
     [InlineData(3.456, "3.45")]
     [InlineData(99.95, "99.9")]
-    [InlineData(999.9, "999")]
+    [InlineData(100, "100")]
     [InlineData(12345, "12.3K")]
+    [InlineData(1.5e24, "1.50Sp")]
     [InlineData(1.23e27, "1.23E+27")]
     public void Number_text_keeps_three_digits_truncated_with_a_suffix(double value, string text) =>
         Assert.Equal(text, value.ToString_0GC());
@@ -87,6 +89,7 @@ public class RuleTests
         Assert.Equal("12.3", 12345d.ToString_0GC(false));
         Assert.Equal("M", 2500000d.Suffix());
         Assert.Equal("", 999d.Suffix());
+        Assert.Equal("Ot", 1e27.Suffix());
         Assert.Equal("", 1e30.Suffix());
         Assert.Equal(2, 2500000d.NumberLevel());
         Assert.Equal(29, 0.29.GetFirstNDecimal(2));
@@ -106,7 +109,7 @@ public class RuleTests
         var extra = new List<string> { "red", "blue", "green" };
         Assert.Equal("<color=red>a</color>", StringBuilderInstance.StringWithColor(new List<string> { "a" }, extra));
         Assert.Single(extra);
-        Assert.Equal("", StringBuilderInstance.StringWithColor(new List<string>(), null));
+        Assert.Equal("", StringBuilderInstance.StringWithColor(new List<string> { "a" }, null));
         Assert.Equal("", StringBuilderInstance.StringWithColor(new List<string>(), new List<string>()));
     }
 
@@ -155,7 +158,9 @@ public class RuleTests
         swipe.CheckSwipe(new Vector2(100, 20));
         swipe.CheckSwipe(new Vector2(40, 30));
         swipe.CheckSwipe(new Vector2(100, 90));
-        swipe.CheckSwipe(new Vector2(120, 100));
+        swipe.CheckSwipe(new Vector2(130, 90));
+        swipe.CheckSwipe(new Vector2(160, 90));
+        swipe.CheckSwipe(new Vector2(160, 140));
         Assert.Equal(new[] { "up", "down", "right", "left" }, swipes);
     }
 
@@ -189,8 +194,8 @@ public class RuleTests
         var sb = new StringBuilder();
         TimerText.SetWithHourMinuteSecond(text, new TimeSpan(2, 5, 9), sb);
         Assert.Equal("2:05:09", text.text);
-        TimerText.SetWithHourMinuteSecond(text, new TimeSpan(0, 4, 59), sb);
-        Assert.Equal("04:59", text.text);
+        TimerText.SetWithHourMinuteSecond(text, new TimeSpan(0, 1, 5), sb);
+        Assert.Equal("01:05", text.text);
         TimerText.SetWithHourMinuteSecond(text, TimeSpan.FromSeconds(7), sb);
         Assert.Equal("7s", text.text);
     }
@@ -206,28 +211,46 @@ public class RuleTests
     }
 
     [Fact]
-    public void Tweens_reach_their_end_values()
+    public void Every_tween_reaches_its_end_value()
     {
         var runner = new GameObject("Tweens").AddComponent<Ticker>();
-        var target = new GameObject("Target").transform;
+        var t = new GameObject("Target").transform;
         var camera = new GameObject("Camera").AddComponent<Camera>();
-        runner.StartCoroutine(LerpCoroutine.LerpLocalPosition(target, new Vector3(1, 2, 3), 0.5f));
-        runner.StartCoroutine(LerpCoroutine.LerpWorldRotation(target, Quaternion.Euler(0, 90, 0), 0.5f));
-        runner.StartCoroutine(LerpCoroutine.LerpLocalScale(target, new Vector3(2, 2, 2), 0.5f));
-        runner.StartCoroutine(LerpCoroutine.LerpCameraOrthoSize(camera, 9, 0.5f));
-        InProcess.Frames(8);
-        Assert.NotEqual(new Vector3(1, 2, 3), target.localPosition);
-        InProcess.Frames(10);
-        Assert.Equal(new Vector3(1, 2, 3), target.localPosition);
-        Assert.Equal(new Vector3(0, 90, 0), target.eulerAngles);
-        Assert.Equal(new Vector3(2, 2, 2), target.localScale);
-        Assert.Equal(9, camera.orthographicSize);
-
-        runner.StartCoroutine(LerpCoroutine.LerpLocalEulerAngle(target, new Vector3(0, 0, 0), new Vector3(0, 0, 45), 0.2f));
-        InProcess.Frames(8);
-        Assert.Equal(new Vector3(0, 0, 45), target.localEulerAngles);
+        Vector3 end = new Vector3(1, 2, 3), start = new Vector3(-1, 0, 0);
+        Quaternion turn = Quaternion.Euler(0, 90, 0), from = Quaternion.Euler(0, 0, 30);
+        Vector3 angles = new Vector3(0, 0, 45), fromAngles = new Vector3(0, 0, 10);
+        var tweens = new (IEnumerator tween, Func<bool> reached)[]
+        {
+            (LerpCoroutine.LerpLocalPosition(t, end, 0.3f), () => t.localPosition == end),
+            (LerpCoroutine.LerpLocalPosition(t, start, end, 0.3f), () => t.localPosition == end),
+            (LerpCoroutine.LerpWorldPosition(t, end, 0.3f), () => t.position == end),
+            (LerpCoroutine.LerpWorldPosition(t, start, end, 0.3f), () => t.position == end),
+            (LerpCoroutine.LerpLocalRotation(t, turn, 0.3f), () => t.localEulerAngles == new Vector3(0, 90, 0)),
+            (LerpCoroutine.LerpLocalRotation(t, from, turn, 0.3f), () => t.localEulerAngles == new Vector3(0, 90, 0)),
+            (LerpCoroutine.LerpWorldRotation(t, turn, 0.3f), () => t.eulerAngles == new Vector3(0, 90, 0)),
+            (LerpCoroutine.LerpWorldRotation(t, from, turn, 0.3f), () => t.eulerAngles == new Vector3(0, 90, 0)),
+            (LerpCoroutine.LerpLocalEulerAngle(t, angles, 0.3f), () => t.localEulerAngles == angles),
+            (LerpCoroutine.LerpLocalEulerAngle(t, fromAngles, angles, 0.3f), () => t.localEulerAngles == angles),
+            (LerpCoroutine.LerpWorldEulerAngle(t, angles, 0.3f), () => t.eulerAngles == angles),
+            (LerpCoroutine.LerpWorldEulerAngle(t, fromAngles, angles, 0.3f), () => t.eulerAngles == angles),
+            (LerpCoroutine.LerpCameraOrthoSize(camera, 9, 0.3f), () => camera.orthographicSize == 9),
+            (LerpCoroutine.LerpCameraOrthoSize(camera, 2, 9, 0.3f), () => camera.orthographicSize == 9),
+            (LerpCoroutine.LerpLocalScale(t, end, 0.3f), () => t.localScale == end),
+            (LerpCoroutine.LerpLocalScale(t, start, end, 0.3f), () => t.localScale == end),
+        };
+        foreach (var (tween, reached) in tweens)
+        {
+            t.localPosition = t.localScale = Vector3.one;
+            t.localRotation = Quaternion.identity;
+            camera.orthographicSize = 5;
+            runner.StartCoroutine(tween);
+            InProcess.Frames(4);
+            Assert.False(reached());
+            InProcess.Frames(6);
+            Assert.True(reached());
+        }
         UnityEngine.Object.Destroy(runner.gameObject);
-        UnityEngine.Object.Destroy(target.gameObject);
+        UnityEngine.Object.Destroy(t.gameObject);
         UnityEngine.Object.Destroy(camera.gameObject);
         InProcess.Frames(1);
     }

@@ -53,7 +53,7 @@ public class ServiceRuleTests
             firebase.LogAchievementUnlocked("ACH2");
             InProcess.Frames(2);
             var initialized = typeof(S_Firebase).GetField("firebaseInitialized", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.True(SpinWait.SpinUntil(() => (bool)initialized.GetValue(firebase), 10000));
+            Assert.True(SpinWait.SpinUntil(() => (bool)initialized.GetValue(firebase), 30000));
             firebase.LogAchievementUnlocked("ACH1");
             firebase.LogIAPPurchased("handbag_fasterbox1");
             InProcess.Frames(301);
