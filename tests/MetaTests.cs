@@ -9,13 +9,6 @@ using Xunit;
 
 public class MetaTests
 {
-    static JObject Prefs(object values)
-    {
-        var prefs = Start.Done;
-        prefs.Merge(JObject.FromObject(values));
-        return prefs;
-    }
-
     [Fact]
     public void Achievements_load_their_tiers_and_a_tenth_merge_makes_one_claimable_whose_claim_unlocks_its_limited_bag()
     {
@@ -23,7 +16,7 @@ public class MetaTests
         var (output, prefs) = Start.Play($"wait 2.5\nshow Canvas/Bottom/Achievements\nclick Canvas/Bottom/Achievements\nwait 0.1\nshow {list}#1\nshow {list}#4\n"
             + $"click {list}#4/Claim\nclick Canvas/Achievements/Close\nshow Canvas/Bottom/Achievements\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\n"
             + $"wait 0.5\nclick Canvas/NewMerger/Panel/Close\nshow Canvas/Bottom/Achievements\nclick Canvas/Bottom/Achievements\nshow {row}\nclick {row}/Claim\nshow {row}\nshow Canvas/Bottom/Achievements\n",
-            Prefs(new
+            Start.DoneWith(new
             {
                 SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1", ACHIEVEMENT_ACHIEVED_COUNT_ACH5 = 9, ACHIEVEMENT_ACHIEVED_COUNT_ACH1 = 20,
                 ACHIEVEMENT_RECEIVED_REWARD_COUNT_ACH1 = 3, ACHIEVEMENT_ACHIEVED_COUNT_ACH4 = 30, ACHIEVEMENT_RECEIVED_REWARD_COUNT_ACH4 = 1,
@@ -45,7 +38,7 @@ public class MetaTests
         Assert.Equal(1, (int)prefs["ACHIEVEMENT_RECEIVED_REWARD_COUNT_ACH5"]);
         Assert.Equal(2, (int)prefs["ACHIEVEMENT_RECEIVED_REWARD_COUNT_ACH4"]);
 
-        var top = Start.Play("wait 2.5\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.5\n", Prefs(new { SLOT_1 = "MERGER_38", SLOT_2 = "MERGER_38", HIGHEST_MERGER = 38 }));
+        var top = Start.Play("wait 2.5\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.5\n", Start.DoneWith(new { SLOT_1 = "MERGER_38", SLOT_2 = "MERGER_38", HIGHEST_MERGER = 38 }));
         Assert.Equal(1, (int)top.Prefs["ACHIEVEMENT_ACHIEVED_COUNT_ACH7"]);
     }
 
@@ -57,7 +50,7 @@ public class MetaTests
             + "show Camera/NormalModel\ntap Camera/NormalModel/bag(Clone)\nwait 0.2\nshow Camera/NormalModel\ntap Camera/NormalModel/bag(Clone)\nwait 0.2\n"
             + "drag Camera/NormalModel/bag(Clone) World/Shelf1/Slot3\nshow Camera/NormalModel\nclick Canvas/Gallery/NormalPopup/Previous\n"
             + "show Canvas/Gallery/NormalPopup\nclick Canvas/Gallery/NormalPopup/Close\nshow Canvas/Gallery/NormalTab\nclick Canvas/Gallery/Normal/Right\n"
-            + "show Canvas/Gallery/Normal\n", Prefs(new { HIGHEST_MERGER = 3 }));
+            + "show Canvas/Gallery/Normal\n", Start.DoneWith(new { HIGHEST_MERGER = 3 }));
         Assert.Contains("Canvas/Gallery/Normal/Icon3/Image image=bag\n", output);
         Assert.Contains("Canvas/Gallery/Normal/Icon4/Image image=bag_silhouette\n", output);
         Assert.Contains("Canvas/Gallery/Normal/Icon9/Level \"9\"", output);
@@ -85,7 +78,7 @@ public class MetaTests
             + "click Canvas/Gallery/LimitedOnRack\nclick Canvas/Gallery/Close\nshow World/Mergers\nclick Canvas/Bottom/Facebook\nclick Canvas/FacebookLogin/Login\n"
             + "wait 0.1\nclick Canvas/Achievements/Close\nclick Canvas/Bottom/Gallery\n" + fifthPage + "show Canvas/Gallery/Special/Icon4\n"
             + "click Canvas/Gallery/Special/Icon4\nshow Canvas/Gallery/SpecialPopup\n",
-            Prefs(new { HIGHEST_MERGER = 3, SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_2", MERGER_UNLOCKED_1 = 1, RACK_LIMITED_ON = 1 }));
+            Start.DoneWith(new { HIGHEST_MERGER = 3, SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_2", MERGER_UNLOCKED_1 = 1, RACK_LIMITED_ON = 1 }));
         Assert.Contains("Canvas/Gallery/Special/Icon2/Image image=bag_silhouette", output);
         Assert.Contains("Canvas/Gallery/LimitedOnRack image=toggle toggle on", output);
         Assert.Contains("Canvas/Gallery/Special/Icon4/Image image=bag_silhouette", output);
@@ -98,7 +91,7 @@ public class MetaTests
         Assert.Equal("Canvas/Gallery/SpecialPopup/Name \"Facebook Bag\"", output.Shown("Canvas/Gallery/SpecialPopup/Name"));
 
         var limited = Start.Play("wait 2.5\nclick Canvas/Bottom/Gallery\nclick Canvas/Gallery/LimitedOnRack\nclick Canvas/Gallery/Close\nshow World/Mergers\n",
-            Prefs(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_2", MERGER_UNLOCKED_1 = 1 }));
+            Start.DoneWith(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_2", MERGER_UNLOCKED_1 = 1 }));
         Assert.StartsWith("World/Mergers/1 sprite=bag_limited", limited.Output.Shown("World/Mergers/1"));
         Assert.StartsWith("World/Mergers/2 sprite=bag ", limited.Output.Shown("World/Mergers/2"));
     }
@@ -110,7 +103,7 @@ public class MetaTests
         double SecondsAgo(JToken saved) => (DateTime.Now - DateTime.Parse((string)saved, CultureInfo.InvariantCulture)).TotalSeconds;
         var (output, prefs) = Start.Play("wait 2.5\nshow Canvas/OfflineEarning\nshow Canvas/Top/Money\nclick Canvas/OfflineEarning/Panel/DoubleIt/Double\n"
             + "wait 1\nshow Canvas/OfflineEarning\nshow Canvas/Top/Money\nfocus off\nfocus on\n",
-            Prefs(new { MPS_VALUE = "10.0", LAST_OFFLINE_SHUTDOWN_TIME = Ago(1), LAST_OFFLINE_CLAIM_TIME = Ago(2) }));
+            Start.DoneWith(new { MPS_VALUE = "10.0", LAST_OFFLINE_SHUTDOWN_TIME = Ago(1), LAST_OFFLINE_CLAIM_TIME = Ago(2) }));
         Assert.Contains("Canvas/OfflineEarning/Panel/Amount \"34.2K\"", output);
         Assert.Contains("Canvas/OfflineEarning/Panel/Title \"Welcome Back!\"", output);
         Assert.Contains("Canvas/OfflineEarning/Panel/DoubleIt/Double image=button button", output);
@@ -125,7 +118,7 @@ public class MetaTests
         Assert.Contains("[notifications] 99999 scheduled in 08:00:00: Get 72.0K coins now! | You have earned 72.0K coins. Collect them now.", output);
         Assert.Contains("[notifications] 99999 cancelled", output);
 
-        var capped = Start.Play("wait 2.5\nshow Canvas/OfflineEarning/Panel/Amount\n", Prefs(new { MPS_VALUE = "10.0", LAST_OFFLINE_SHUTDOWN_TIME = Ago(5), LAST_OFFLINE_CLAIM_TIME = Ago(6) }));
+        var capped = Start.Play("wait 2.5\nshow Canvas/OfflineEarning/Panel/Amount\n", Start.DoneWith(new { MPS_VALUE = "10.0", LAST_OFFLINE_SHUTDOWN_TIME = Ago(5), LAST_OFFLINE_CLAIM_TIME = Ago(6) }));
         Assert.Equal("Canvas/OfflineEarning/Panel/Amount \"72.0K\"", capped.Output.Shown("Canvas/OfflineEarning/Panel/Amount"));
     }
 

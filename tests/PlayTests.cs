@@ -7,27 +7,20 @@ using Xunit;
 
 public class PlayTests
 {
-    static JObject Prefs(object slots)
-    {
-        var prefs = Start.Done;
-        prefs.Merge(JObject.FromObject(slots));
-        return prefs;
-    }
-
     static readonly object FullShelf = new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1", SLOT_3 = "MERGER_3", SLOT_4 = "MERGER_4", SLOT_5 = "MERGER_5", SLOT_6 = "MERGER_6" };
 
     [Fact]
     public void Idle_box_fills_counts_taps_and_drops_a_box_of_the_upgraded_level()
     {
         var (output, prefs) = Start.Play("wait 3\nshow Canvas/Bottom/IdleBox/Time\nclick Canvas/Bottom/IdleBox\nwait 0.1\nshow Canvas/Bottom/IdleBox\n"
-            + "wait 4.5\ntap World/Shelf1/Slot2\nwait 0.1\nshow World/Mergers\n", Prefs(new { BETTER_BOX_UPGRADE = 1, FASTER_BOX_UPGRADE = 1 }));
+            + "wait 4.5\ntap World/Shelf1/Slot2\nwait 0.1\nshow World/Mergers\n", Start.DoneWith(new { BETTER_BOX_UPGRADE = 1, FASTER_BOX_UPGRADE = 1 }));
         Assert.Contains("Canvas/Bottom/IdleBox/Time \"5\"", output);
         Assert.Equal("Canvas/Bottom/IdleBox/Time \"3\"", output.Shown("Canvas/Bottom/IdleBox/Time"));
         Assert.Equal("Canvas/Bottom/IdleBox/Fill image=idle_box_fill fill=0.40 anim=Clicked", output.Shown("Canvas/Bottom/IdleBox/Fill"));
         Assert.Equal(1, (int)prefs["ACHIEVEMENT_ACHIEVED_COUNT_ACH2"]);
         Assert.StartsWith("World/Mergers/2 sprite=bag at (0, 0)", output.Shown("World/Mergers/2"));
 
-        var fastest = Start.Play("wait 2.5\nshow Canvas/Bottom/IdleBox/Time\n", Prefs(new { FASTER_BOX_UPGRADE = 2 }));
+        var fastest = Start.Play("wait 2.5\nshow Canvas/Bottom/IdleBox/Time\n", Start.DoneWith(new { FASTER_BOX_UPGRADE = 2 }));
         Assert.Equal("Canvas/Bottom/IdleBox/Time \"3\"", fastest.Output.Shown("Canvas/Bottom/IdleBox/Time"));
     }
 
@@ -35,7 +28,7 @@ public class PlayTests
     public void Idle_box_stops_while_the_shelf_is_full_and_resumes_when_a_slot_opens()
     {
         var (output, _) = Start.Play("wait 13\nshow Canvas/Bottom/IdleBox\nshow World/Boxes\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.5\n"
-            + "click Canvas/NewMerger/Panel/Close\nwait 1.5\nshow Canvas/Bottom/IdleBox/Time\nwait 9\nshow World/Boxes\n", Prefs(FullShelf));
+            + "click Canvas/NewMerger/Panel/Close\nwait 1.5\nshow Canvas/Bottom/IdleBox/Time\nwait 9\nshow World/Boxes\n", Start.DoneWith(FullShelf));
         Assert.Contains("Canvas/Bottom/IdleBox/Time \"-\"", output);
         Assert.Contains("Canvas/Bottom/IdleBox/Full \"FULL\"", output);
         Assert.Contains("World/Boxes\n", output);
@@ -46,7 +39,7 @@ public class PlayTests
     [Fact]
     public void Opening_a_box_puts_its_merger_on_the_slot_and_raises_money_per_second()
     {
-        var (output, prefs) = Start.Play("wait 3\nshow Canvas/Bottom/IdleBox/Time\ntap World/Shelf1/Slot1\nwait 0.1\nshow World/Mergers\nshow Canvas/Top/MoneyPerSecond\n", Prefs(new { SLOT_1 = "NORMAL_2" }));
+        var (output, prefs) = Start.Play("wait 3\nshow Canvas/Bottom/IdleBox/Time\ntap World/Shelf1/Slot1\nwait 0.1\nshow World/Mergers\nshow Canvas/Top/MoneyPerSecond\n", Start.DoneWith(new { SLOT_1 = "NORMAL_2" }));
         Assert.Equal("Canvas/Bottom/IdleBox/Time \"10\"", output.Shown("Canvas/Bottom/IdleBox/Time"));
         Assert.StartsWith("World/Mergers/2 sprite=bag at (-2, 0)", output.Shown("World/Mergers/2"));
         Assert.Equal("Canvas/Top/MoneyPerSecond \"2.33\"", output.Shown("Canvas/Top/MoneyPerSecond"));
@@ -58,7 +51,7 @@ public class PlayTests
     {
         var (output, prefs) = Start.Play("wait 3\ntap World/Shelf1/Slot1\nshow Canvas/GiftBox/Panel\nwait 1\nshow Canvas/GiftBox/Panel/Name\n"
             + "click Canvas/GiftBox/Panel/Upgrade\nwait 1\nshow Canvas/GiftBox/Panel\nclick Canvas/GiftBox/Panel/Close\nwait 2\nshow World/Mergers\nshow Canvas/Top/Experience\n",
-            Prefs(new { SLOT_1 = "FREE_3" }));
+            Start.DoneWith(new { SLOT_1 = "FREE_3" }));
         Assert.Contains("Canvas/GiftBox/Panel/Icon image=box_free anim=Open", output);
         Assert.Contains("Canvas/GiftBox/Panel/Name \"Bag 3\"", output);
         Assert.Contains("Canvas/GiftBox/Panel/Icon image=bag anim=Open", output);
@@ -70,11 +63,11 @@ public class PlayTests
         Assert.Equal(1, (int)prefs["ACHIEVEMENT_ACHIEVED_COUNT_ACH4"]);
 
         var twice = Start.Play("wait 3\ntap World/Shelf1/Slot1\nwait 1\nclick Canvas/GiftBox/Panel/Upgrade\nwait 1\nclick Canvas/GiftBox/Panel/Close\nwait 0.5\n"
-            + "tap World/Shelf1/Slot2\nwait 1\nclick Canvas/GiftBox/Panel/Upgrade\nwait 1\nshow Canvas/GiftBox/Panel/Name\n", Prefs(new { SLOT_1 = "FREE_3", SLOT_2 = "FREE_3" }));
+            + "tap World/Shelf1/Slot2\nwait 1\nclick Canvas/GiftBox/Panel/Upgrade\nwait 1\nshow Canvas/GiftBox/Panel/Name\n", Start.DoneWith(new { SLOT_1 = "FREE_3", SLOT_2 = "FREE_3" }));
         Assert.Equal("Canvas/GiftBox/Panel/Name \"Bag 4\"", twice.Output.Shown("Canvas/GiftBox/Panel/Name"));
 
         var surprise = Start.Play("wait 3\ntap World/Shelf1/Slot1\nshow Canvas/GiftBox/Panel\nwait 1\nclick Canvas/GiftBox/Panel/Close\nwait 0.1\nshow World/Mergers\n",
-            Prefs(new { SLOT_1 = "SURPRISE_5" }));
+            Start.DoneWith(new { SLOT_1 = "SURPRISE_5" }));
         Assert.Equal("Canvas/GiftBox/Panel/Title \"Surprise Box!\"", surprise.Output.Shown("Canvas/GiftBox/Panel/Title"));
         Assert.Equal("Canvas/GiftBox/Panel/Icon image=box_surprise anim=Open", surprise.Output.Shown("Canvas/GiftBox/Panel/Icon"));
         Assert.StartsWith("World/Mergers/5 sprite=bag at (-2, 0)", surprise.Output.Shown("World/Mergers/5"));
@@ -87,7 +80,7 @@ public class PlayTests
         var (output, prefs) = Start.Play("wait 3\ndrag World/Shelf1/Slot3 World/Shelf2/Slot2\nwait 0.5\ndrag World/Shelf2/Slot2 World/Shelf1/Slot1\nwait 0.5\n"
             + "drag World/Shelf1/Slot2 World/Wall\nwait 0.5\nshow World/Mergers\ndrag World/Shelf1/Slot2 World/Shelf2/Slot2\nwait 1\nshow World\n"
             + "drag World/Shelf1/Slot1 World/Shelf2/Slot3\nwait 0.5\ntap World/Shelf1/Slot1\nwait 0.5\nshow World/Mergers\n",
-            Prefs(new { SLOT_1 = "MERGER_3", SLOT_2 = "MERGER_3", SLOT_3 = "MERGER_2", SLOT_6 = "NORMAL_1", HIGHEST_MERGER = 4 }));
+            Start.DoneWith(new { SLOT_1 = "MERGER_3", SLOT_2 = "MERGER_3", SLOT_3 = "MERGER_2", SLOT_6 = "NORMAL_1", HIGHEST_MERGER = 4 }));
         Assert.Contains("World/Mergers/2 sprite=bag at (-2, 0)", output);
         Assert.Contains("World/Mergers/3#1 sprite=bag at (0, -2.2)", output);
         Assert.Contains("World/Mergers/3#2 sprite=bag at (0, 0)", output);
@@ -106,7 +99,7 @@ public class PlayTests
     public void Mergers_of_the_top_level_do_not_merge_and_before_the_merge_tutorial_only_merging_is_allowed()
     {
         var top = Start.Play("wait 3\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 1\nshow World/Mergers\n",
-            Prefs(new { SLOT_1 = "MERGER_39", SLOT_2 = "MERGER_39", HIGHEST_MERGER = 39 }));
+            Start.DoneWith(new { SLOT_1 = "MERGER_39", SLOT_2 = "MERGER_39", HIGHEST_MERGER = 39 }));
         Assert.NotNull(top.Output.Shown("World/Mergers/39#2"));
 
         var (output, _) = Start.Play("wait 3\nclick Canvas/Tutorial/Popup/Close\ndrag World/Shelf1/Slot1 World/Shelf2/Slot2\nwait 0.5\nshow World/Mergers\n",
@@ -117,13 +110,13 @@ public class PlayTests
     [Fact]
     public void Mergers_earn_their_gold_every_three_seconds_doubled_by_the_buff_and_money_is_saved_every_five()
     {
-        var (output, prefs) = Start.Play("wait 7.5\nshow World/Coins\nshow Canvas/Top/Money\nwait 1\nshow Canvas/Top/Money\n", Prefs(new { SLOT_1 = "MERGER_3" }));
+        var (output, prefs) = Start.Play("wait 7.5\nshow World/Coins\nshow Canvas/Top/Money\nwait 1\nshow Canvas/Top/Money\n", Start.DoneWith(new { SLOT_1 = "MERGER_3" }));
         Assert.Equal("World/Coins/Coin(Clone) anim=Appear \"15.0\"", output.Shown("World/Coins/Coin(Clone)"));
         Assert.Contains("Canvas/Top/Money \"15.0\"", output);
         Assert.Equal("Canvas/Top/Money \"30.0\"", output.Shown("Canvas/Top/Money"));
         Assert.Equal("15.0", (string)prefs["MONEY_VALUE"]);
 
-        var doubled = Start.Play("wait 5.5\nshow Canvas/Top\n", Prefs(new { SLOT_1 = "MERGER_3", MPS_VALUE = "5.00", DOUBLE_GOLD_BUFF_END_TIME = "12/31/2099 00:00:00" }));
+        var doubled = Start.Play("wait 5.5\nshow Canvas/Top\n", Start.DoneWith(new { SLOT_1 = "MERGER_3", MPS_VALUE = "5.00", DOUBLE_GOLD_BUFF_END_TIME = "12/31/2099 00:00:00" }));
         Assert.Equal("Canvas/Top/Money \"30.0\"", doubled.Output.Shown("Canvas/Top/Money"));
         Assert.Equal("Canvas/Top/MoneyPerSecond \"10.0\"", doubled.Output.Shown("Canvas/Top/MoneyPerSecond"));
     }
@@ -132,7 +125,7 @@ public class PlayTests
     public void Money_per_second_follows_merges()
     {
         var (output, prefs) = Start.Play("wait 3\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.5\nshow Canvas/Top/MoneyPerSecond\n",
-            Prefs(new { SLOT_1 = "MERGER_2", SLOT_2 = "MERGER_2", MPS_VALUE = "4.66", HIGHEST_MERGER = 3 }));
+            Start.DoneWith(new { SLOT_1 = "MERGER_2", SLOT_2 = "MERGER_2", MPS_VALUE = "4.66", HIGHEST_MERGER = 3 }));
         Assert.Equal("Canvas/Top/MoneyPerSecond \"4.99\"", output.Shown("Canvas/Top/MoneyPerSecond"));
         Assert.Equal("4.99", (string)prefs["MPS_VALUE"]);
     }
@@ -141,7 +134,7 @@ public class PlayTests
     public void A_merge_flies_a_star_to_the_bar_and_enough_experience_raises_the_level()
     {
         var (output, prefs) = Start.Play("wait 3\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.3\nshow Canvas/Stars\nwait 1.5\nshow Canvas/Top\nshow World/Shelf3\nshow Camera\n",
-            Prefs(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1", EXPERIENCE = 34, HIGHEST_MERGER = 2 }));
+            Start.DoneWith(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1", EXPERIENCE = 34, HIGHEST_MERGER = 2 }));
         Assert.Equal("Canvas/Stars/Star1 turned (0, 0, 84) image=star", output.Shown("Canvas/Stars/Star1"));
         Assert.Equal("Canvas/Top/Level \"2\"", output.Shown("Canvas/Top/Level"));
         Assert.Equal("Canvas/Top/Experience \"1 / 50\"", output.Shown("Canvas/Top/Experience"));
@@ -178,7 +171,7 @@ public class PlayTests
     public void A_shop_listing_unlocks_while_the_shop_is_open_when_an_auto_merge_reaches_its_level()
     {
         var (output, _) = Start.Play("wait 2.2\nclick Canvas/Bottom/Shop\nwait 0.1\nshow Canvas/Shop/Panel/List/ShopListing(Clone)#1\nwait 3\nshow Canvas/Shop/Panel/List/ShopListing(Clone)#1\n",
-            Prefs(new { SLOT_1 = "MERGER_4", SLOT_2 = "MERGER_4", HIGHEST_MERGER = 4, AUTO_MERGE_BUFF_END_TIME = "12/31/2099 00:00:00" }));
+            Start.DoneWith(new { SLOT_1 = "MERGER_4", SLOT_2 = "MERGER_4", HIGHEST_MERGER = 4, AUTO_MERGE_BUFF_END_TIME = "12/31/2099 00:00:00" }));
         Assert.Contains("Canvas/Shop/Panel/List/ShopListing(Clone)#1/Locked \"Locked\"", output);
         Assert.Contains("Canvas/Shop/Panel/List/ShopListing(Clone)#1/Buy/Price \"350\"", output.LastShow("Canvas/Shop/Panel/List/ShopListing(Clone)#1"));
     }
@@ -186,7 +179,7 @@ public class PlayTests
     [Fact]
     public void Buying_onto_a_full_shelf_shows_the_shelf_full_panel_and_keeps_the_money()
     {
-        var prefs = Prefs(FullShelf);
+        var prefs = Start.DoneWith(FullShelf);
         prefs["MONEY_VALUE"] = "1000";
         prefs["HIGHEST_MERGER"] = 6;
         var (output, _) = Start.Play("wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nclick Canvas/Shop/Panel/List/ShopListing(Clone)#1/Buy\nshow Canvas/ShelfFull\nshow Canvas/Top/Money\n", prefs);

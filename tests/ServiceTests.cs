@@ -7,13 +7,6 @@ using Xunit;
 
 public class ServiceTests
 {
-    static JObject Prefs(object values)
-    {
-        var prefs = Start.Done;
-        prefs.Merge(JObject.FromObject(values));
-        return prefs;
-    }
-
     [Fact]
     public void Sound_toggles_save_the_mute_and_set_the_mixer_which_the_next_start_applies()
     {
@@ -54,7 +47,7 @@ public class ServiceTests
     [Fact]
     public void Analytics_log_the_app_open_and_merger_unlocks_and_messaging_subscribes_its_topics()
     {
-        var (output, _) = Start.Play("wait 3\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.5\n", Prefs(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1" }));
+        var (output, _) = Start.Play("wait 3\ndrag World/Shelf1/Slot1 World/Shelf1/Slot2\nwait 0.5\n", Start.DoneWith(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1" }));
         Assert.Contains("[firebase] event app_open", output);
         Assert.Contains("[firebase] subscribed to news", output);
         Assert.Contains("Subscribe news completed", output);

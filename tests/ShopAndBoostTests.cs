@@ -9,13 +9,6 @@ using Xunit;
 
 public class ShopAndBoostTests
 {
-    static JObject Prefs(object values)
-    {
-        var prefs = Start.Done;
-        prefs.Merge(JObject.FromObject(values));
-        return prefs;
-    }
-
     const string Listing = "Canvas/Shop/Panel/List/ShopListing(Clone)";
 
     [Fact]
@@ -23,7 +16,7 @@ public class ShopAndBoostTests
     {
         var (output, prefs) = Start.Play($"wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nshow {Listing}#1\nshow {Listing}#2\nshow {Listing}#38\n"
             + $"click {Listing}#1/Buy\nclick Canvas/Dev/Money\nshow {Listing}#1/Buy\nclick {Listing}#1/Buy\nshow {Listing}#1/Buy/Price\nshow Canvas/Top/Money\n"
-            + "click Canvas/Shop/Panel/Close\nshow World/Boxes\n", Prefs(new { MONEY_VALUE = "300", HIGHEST_MERGER = 5 }));
+            + "click Canvas/Shop/Panel/Close\nshow World/Boxes\n", Start.DoneWith(new { MONEY_VALUE = "300", HIGHEST_MERGER = 5 }));
         Assert.Contains($"{Listing}#1/Icon image=bag", output);
         Assert.Contains($"{Listing}#1/Buy image=button_disabled button (not interactable)", output);
         Assert.Contains($"click {Listing}#1/Buy ignored: not interactable", output);
@@ -43,18 +36,18 @@ public class ShopAndBoostTests
     public void Better_box_waits_for_a_high_enough_bag_then_costs_gold_and_lifts_the_old_level()
     {
         const string open = "wait 2.5\nclick Canvas/Bottom/Upgrades\nwait 0.1\nshow Canvas/Upgrades\n";
-        var poor = Start.Play(open, Prefs(new { MONEY_VALUE = "1.00", MONEY_ALPHABET_LVL = 2, HIGHEST_MERGER = 5, FASTER_BOX_UPGRADE = 2 }));
+        var poor = Start.Play(open, Start.DoneWith(new { MONEY_VALUE = "1.00", MONEY_ALPHABET_LVL = 2, HIGHEST_MERGER = 5, FASTER_BOX_UPGRADE = 2 }));
         Assert.Equal("Canvas/Upgrades/BetterBox/Buy image=button_gold_off button (not interactable)", poor.Output.Shown("Canvas/Upgrades/BetterBox/Buy"));
         Assert.Equal("Canvas/Upgrades/FasterBox/Buy/Cost \"MAXED\"", poor.Output.Shown("Canvas/Upgrades/FasterBox/Buy/Cost"));
         Assert.Equal("Canvas/Upgrades/FasterBox/Description \"A box every 2.5 seconds\"", poor.Output.Shown("Canvas/Upgrades/FasterBox/Description"));
-        var maxed = Start.Play(open, Prefs(new { BETTER_BOX_UPGRADE = 33 }));
+        var maxed = Start.Play(open, Start.DoneWith(new { BETTER_BOX_UPGRADE = 33 }));
         Assert.Equal("Canvas/Upgrades/BetterBox/Buy/Cost \"MAXED\"", maxed.Output.Shown("Canvas/Upgrades/BetterBox/Buy/Cost"));
         Assert.Equal("Canvas/Upgrades/BetterBox/Description \"New boxes hold level 34 bags\"", maxed.Output.Shown("Canvas/Upgrades/BetterBox/Description"));
         Assert.Null(maxed.Output.Shown("Canvas/Upgrades/BetterBox/Locked"));
 
         var (output, prefs) = Start.Play(open + "click Canvas/Upgrades/BetterBox/Buy\nwait 0.5\nshow Canvas/Upgrades/BetterBox\nshow Canvas/Top/Money\n"
             + "click Canvas/Upgrades/Close\nshow World/Mergers\n",
-            Prefs(new { MONEY_VALUE = "6.00", MONEY_ALPHABET_LVL = 2, HIGHEST_MERGER = 5, SLOT_1 = "MERGER_1", SLOT_2 = "NORMAL_1" }));
+            Start.DoneWith(new { MONEY_VALUE = "6.00", MONEY_ALPHABET_LVL = 2, HIGHEST_MERGER = 5, SLOT_1 = "MERGER_1", SLOT_2 = "NORMAL_1" }));
         Assert.Contains("Canvas/Upgrades/BetterBox/Buy/Cost \"5.00M\"", output);
         Assert.Equal("Canvas/Upgrades/BetterBox/Description \"New boxes hold level 3 bags\"", output.Shown("Canvas/Upgrades/BetterBox/Description"));
         Assert.Equal("Canvas/Upgrades/BetterBox/Locked \"Reach Level 6 bag to upgrade\"", output.Shown("Canvas/Upgrades/BetterBox/Locked"));
@@ -83,7 +76,7 @@ public class ShopAndBoostTests
     {
         var (output, prefs) = Start.Play("wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nshow Canvas/Shop/Panel/FreeGift\nshow Canvas/Bottom/Shop/FreeGift\n"
             + "click Canvas/Shop/Panel/FreeGift\nwait 0.1\nshow Canvas/Shop/Panel/FreeGift\nshow Canvas/Bottom/Shop\nclick Canvas/Shop/Panel/Close\nshow World/Boxes\n",
-            Prefs(new { HIGHEST_MERGER = 10 }));
+            Start.DoneWith(new { HIGHEST_MERGER = 10 }));
         Assert.Contains("Canvas/Shop/Panel/FreeGift/Timer \"Free Gift!\"", output);
         Assert.Contains("Canvas/Shop/Panel/FreeGift/Icon image=gift anim=Shake", output);
         Assert.Contains("Canvas/Bottom/Shop/FreeGift image=badge", output);
@@ -105,14 +98,14 @@ public class ShopAndBoostTests
         Assert.InRange((Date(tutorial.Prefs["FREE_GIFT_AVAILABLE_TIME"]) - before).TotalSeconds, 25, 35);
 
         var due = Start.Play("wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nshow Canvas/Shop/Panel/FreeGift\nshow Canvas/Bottom/Shop/FreeGift\n",
-            Prefs(new { FREE_GIFT_AVAILABLE_TIME = before.AddMinutes(-1).ToString(CultureInfo.InvariantCulture) }));
+            Start.DoneWith(new { FREE_GIFT_AVAILABLE_TIME = before.AddMinutes(-1).ToString(CultureInfo.InvariantCulture) }));
         Assert.Equal("Canvas/Shop/Panel/FreeGift image=gift_button button", due.Output.Shown("Canvas/Shop/Panel/FreeGift"));
         Assert.Equal("Canvas/Shop/Panel/FreeGift/Timer \"Free Gift!\"", due.Output.Shown("Canvas/Shop/Panel/FreeGift/Timer"));
         Assert.NotNull(due.Output.Shown("Canvas/Bottom/Shop/FreeGift"));
         Assert.Equal("ACTIVE", (string)due.Prefs["FREE_GIFT_AVAILABLE_TIME"]);
 
         var (output, prefs) = Start.Play("wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nclick Canvas/Shop/Panel/FreeGift\nshow Canvas/ShelfFull/Panel/Text\nshow Canvas/Shop/Panel/FreeGift/Timer\n",
-            Prefs(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_2", SLOT_3 = "MERGER_3", SLOT_4 = "MERGER_4", SLOT_5 = "MERGER_5", SLOT_6 = "MERGER_6" }));
+            Start.DoneWith(new { SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_2", SLOT_3 = "MERGER_3", SLOT_4 = "MERGER_4", SLOT_5 = "MERGER_5", SLOT_6 = "MERGER_6" }));
         Assert.Equal("Canvas/ShelfFull/Panel/Text \"Your shelves are full!\"", output.Shown("Canvas/ShelfFull/Panel/Text"));
         Assert.Equal("Canvas/Shop/Panel/FreeGift/Timer \"Free Gift!\"", output.Shown("Canvas/Shop/Panel/FreeGift/Timer"));
         Assert.Null(prefs["FREE_GIFT_AVAILABLE_TIME"]);
@@ -122,7 +115,7 @@ public class ShopAndBoostTests
     public void Watching_the_ad_starts_double_gold_and_its_panel_button_and_money_per_second_follow()
     {
         var (output, prefs) = Start.Play("wait 2.5\nclick Canvas/Bottom/DoubleGold\nwait 0.1\nshow Canvas/DoubleGold\nclick Canvas/DoubleGold/Watch\nwait 1.2\n"
-            + "show Canvas/DoubleGold\nshow Canvas/Bottom/DoubleGold\nshow Canvas/Top/MoneyPerSecond\n", Prefs(new { SLOT_1 = "MERGER_1", MPS_VALUE = "1.00" }));
+            + "show Canvas/DoubleGold\nshow Canvas/Bottom/DoubleGold\nshow Canvas/Top/MoneyPerSecond\n", Start.DoneWith(new { SLOT_1 = "MERGER_1", MPS_VALUE = "1.00" }));
         Assert.Contains("Canvas/DoubleGold/Timer \"INACTIVE\"", output);
         Assert.Contains("[firebase] event rewarded_ads_impression_DOUBLE_GOLD", output);
         Assert.Equal("Canvas/DoubleGold/Title \"Double gold is on!\"", output.Shown("Canvas/DoubleGold/Title"));
@@ -137,7 +130,7 @@ public class ShopAndBoostTests
     [Fact]
     public void Auto_merge_merges_a_pair_every_interval_and_an_expired_buff_ends_by_itself()
     {
-        var (output, prefs) = Start.Play("wait 5.5\nshow World/Mergers\n", Prefs(new
+        var (output, prefs) = Start.Play("wait 5.5\nshow World/Mergers\n", Start.DoneWith(new
         {
             SLOT_1 = "MERGER_1", SLOT_2 = "MERGER_1", SLOT_3 = "MERGER_3", HIGHEST_MERGER = 3,
             AUTO_MERGE_BUFF_END_TIME = "12/31/2099 00:00:00", DOUBLE_GOLD_BUFF_END_TIME = "12/01/2020 00:00:00",

@@ -13,6 +13,14 @@ static class Start
     /// <summary>Prefs of a player who has finished both tutorials.</summary>
     public static JObject Done => new JObject { ["MERGE_TUTORIAL_DONE"] = 1, ["BUY_MERGER_TUTORIAL_DONE"] = 1 };
 
+    /// <summary>Done, with these values written over it.</summary>
+    public static JObject DoneWith(object values)
+    {
+        var prefs = Done;
+        prefs.Merge(JObject.FromObject(values));
+        return prefs;
+    }
+
     public static (string Output, JObject Prefs) Play(string commands, JObject prefs = null, string screen = null)
     {
         var file = Path.GetTempFileName();
