@@ -23,7 +23,7 @@ public class GameSceneTests
     public void Spawn_merger_drag_highlight_paid_faster_box_and_a_buff_running_out()
     {
         InProcess.Ready();
-        var buffEnd = DateTime.UtcNow.AddSeconds(4);
+        var buffEnd = DateTime.UtcNow.AddSeconds(3);
         PlayerPrefs.SetString("DOUBLE_GOLD_BUFF_END_TIME", buffEnd.ToString());
         PlayerPrefs.SetInt("MERGE_TUTORIAL_DONE", 1);
         PlayerPrefs.SetInt("BUY_MERGER_TUTORIAL_DONE", 1);
@@ -35,6 +35,17 @@ public class GameSceneTests
         try
         {
             InProcess.Frames(2);
+            At("Canvas/DoubleGold").SetActive(true);
+            InProcess.Frames(1);
+            Assert.Equal("Double gold is on!", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
+            Thread.Sleep(Math.Max(0, (int)(buffEnd - DateTime.UtcNow).TotalMilliseconds) + 100);
+            InProcess.Frames(1);
+            Assert.Equal("INACTIVE", At("Canvas/DoubleGold/Timer").GetComponent<Text>().text);
+            Assert.Equal(0, At("Canvas/DoubleGold/Bar").GetComponent<Image>().fillAmount);
+            Assert.Equal("Watch an ad for double gold", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
+            Assert.Equal("double_gold", At("Canvas/Bottom/DoubleGold").GetComponent<Image>().sprite.name);
+            At("Canvas/DoubleGold").SetActive(false);
+
             double perSecond = PlayerMoneyPerSecond.Value;
             Assert.True(ShelfController.Instance.SpawnMerger(3));
             Assert.Equal(perSecond + 5, PlayerMoneyPerSecond.Value, 3);
@@ -66,16 +77,6 @@ public class GameSceneTests
             Assert.Equal(1, MyPlayerPrefs.FasterBoxUpgradeCount);
             Assert.Equal("A box every 2.5 seconds", At("Canvas/Upgrades/FasterBox/Description").GetComponent<Text>().text);
             Assert.Equal("5", At("Canvas/Bottom/IdleBox/Time").GetComponent<Text>().text);
-
-            At("Canvas/DoubleGold").SetActive(true);
-            InProcess.Frames(1);
-            Assert.Equal("Double gold is on!", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
-            Thread.Sleep(Math.Max(0, (int)(buffEnd - DateTime.UtcNow).TotalMilliseconds) + 100);
-            InProcess.Frames(1);
-            Assert.Equal("INACTIVE", At("Canvas/DoubleGold/Timer").GetComponent<Text>().text);
-            Assert.Equal(0, At("Canvas/DoubleGold/Bar").GetComponent<Image>().fillAmount);
-            Assert.Equal("Watch an ad for double gold", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
-            Assert.Equal("double_gold", At("Canvas/Bottom/DoubleGold").GetComponent<Image>().sprite.name);
 
             while (ShelfController.Instance.SpawnMerger(1)) { }
             Assert.True(At("Canvas/ShelfFull/Panel").activeSelf);
