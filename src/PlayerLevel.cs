@@ -10,7 +10,7 @@ public static class PlayerLevel
 	{
 		get
 		{
-			return level == maxLevel;
+			return Value == maxLevel;
 		}
 	}
 	/// <summary>
