@@ -4,7 +4,7 @@ public class PlayerMoneyManager : MonoBehaviour
 {
     private void Awake()
     {
-        PlayerMoney.ChangeValue(MyPlayerPrefs.MoneyValue * Mathf.Pow(1000,
+        PlayerMoney.ChangeValue(MyPlayerPrefs.MoneyValue * System.Math.Pow(1000,
             MyPlayerPrefs.MoneyNumberLevel));
         
         Ticker.Subscribe_OnEveryFiveSecond(OnEveryFiveSeconds_Handler);

@@ -6,7 +6,7 @@ public class PlayerMoneyPerSecondManager : MonoBehaviour
     private void Awake()
     {
         PlayerMoneyPerSecond.Value = MyPlayerPrefs.MoneyPerSecondValue *
-            Mathf.Pow(1000, MyPlayerPrefs.MoneyPerSecondNumberLevel);
+            System.Math.Pow(1000, MyPlayerPrefs.MoneyPerSecondNumberLevel);
     }
     private void Start()
     {

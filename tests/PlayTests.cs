@@ -145,6 +145,12 @@ public class PlayTests
         Assert.Null(output.Shown("World/Shelf3/Slot2"));
         Assert.StartsWith("Camera camera size=6.8 at (0, -2.7, -10)", output.Shown("Camera"));
         Assert.Equal(2, (int)prefs["ACHIEVEMENT_ACHIEVED_COUNT_ACH1"]);
+
+        var top = Start.Play("wait 2.5\nclick Canvas/Dev/Level\nwait 0.5\nshow Canvas/Top\n",
+            Start.DoneWith(new { LEVEL = 37, EXPERIENCE = 0, MPS_VALUE = "4.56", MPS_ALPHABET_LVL = 4 }));
+        Assert.Equal("Canvas/Top/Level \"37\"", top.Output.Shown("Canvas/Top/Level"));
+        Assert.Equal("Canvas/Top/Experience \"MAXED\"", top.Output.Shown("Canvas/Top/Experience"));
+        Assert.Equal("Canvas/Top/MoneyPerSecond \"4.56T\"", top.Output.Shown("Canvas/Top/MoneyPerSecond"));
     }
 
     [Fact]

@@ -36,6 +36,8 @@ public class StartAndPersistenceTests
     {
         var prefs0 = Start.Done;
         prefs0["SLOT_6"] = "SURPRISE_4";
+        prefs0["MONEY_VALUE"] = "1.23";
+        prefs0["MONEY_ALPHABET_LVL"] = 4;
         var first = Start.Play("wait 13\ntap World/Shelf1/Slot2\nwait 10\nclick Canvas/Dev/Level\nwait 1\n", prefs0);
         Assert.Equal("MERGER_1", (string)first.Prefs["SLOT_2"]);
         Assert.Equal("NORMAL_1", (string)first.Prefs["SLOT_3"]);
@@ -47,6 +49,7 @@ public class StartAndPersistenceTests
         Assert.Equal("World/Boxes/Box(Clone)#2 sprite=box_surprise at (2, -2.2)", output.Shown("World/Boxes/Box(Clone)#2"));
         Assert.Equal("Canvas/Top/Level \"2\"", output.Shown("Canvas/Top/Level"));
         Assert.Equal("Canvas/Top/MoneyPerSecond \"1.00\"", output.Shown("Canvas/Top/MoneyPerSecond"));
+        Assert.Equal("Canvas/Top/Money \"1.23T\"", output.Shown("Canvas/Top/Money"));
         Assert.Equal("NORMAL_1", (string)prefs["SLOT_3"]);
     }
 }
