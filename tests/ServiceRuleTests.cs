@@ -144,6 +144,7 @@ public class ServiceRuleTests
         Assert.Equal(39, mergers.GetMergerByLevel(40).level);
         Assert.Null(mergers.GetMergerByLevel(0));
         Assert.Equal(39, mergers.GetMergerByUnlockedLevel(40).level);
+        Assert.Equal(36, mergers.GetMergerByUnlockedLevel(39).level);
         Assert.Equal(3, mergers.GetMergerByUnlockedLevel(6).level);
         Assert.Null(mergers.GetMergerByUnlockedLevel(0));
         Assert.Equal(-1, mergers.GetHighestAvailableMergerLevelToPurchase(0));

@@ -14,7 +14,7 @@ public class ShopAndBoostTests
     [Fact]
     public void Shop_lists_mergers_from_level_two_locked_until_reached_and_buying_raises_the_price()
     {
-        var (output, prefs) = Start.Play($"wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nshow {Listing}#1\nshow {Listing}#2\nshow {Listing}#38\n"
+        var (output, prefs) = Start.Play($"wait 2.5\nclick Canvas/Bottom/Shop\nwait 0.1\nshow {Listing}#1\nshow {Listing}#2\nshow {Listing}#35\nshow {Listing}#36\n"
             + $"click {Listing}#1/Buy\nclick Canvas/Dev/Money\nshow {Listing}#1/Buy\nclick {Listing}#1/Buy\nshow {Listing}#1/Buy/Price\nshow Canvas/Top/Money\n"
             + "click Canvas/Shop/Panel/Close\nshow World/Boxes\n", Start.DoneWith(new { MONEY_VALUE = "300", HIGHEST_MERGER = 5 }));
         Assert.Contains($"{Listing}#1/Icon image=bag", output);
@@ -23,7 +23,8 @@ public class ShopAndBoostTests
         Assert.Equal($"{Listing}#1/Buy image=button button", output.Shown($"{Listing}#1/Buy"));
         Assert.Contains($"{Listing}#1/Buy/Price \"350\"", output);
         Assert.Equal($"{Listing}#2/Locked \"Locked\"", output.Shown($"{Listing}#2/Locked"));
-        Assert.Equal($"{Listing}#38/Locked \"Locked\"", output.Shown($"{Listing}#38/Locked"));
+        Assert.Equal($"{Listing}#35/Locked \"Locked\"", output.Shown($"{Listing}#35/Locked"));
+        Assert.Contains($"no object {Listing}#36", output);
         Assert.Equal($"{Listing}#1/Buy/Price \"402\"", output.Shown($"{Listing}#1/Buy/Price"));
         Assert.Equal("Canvas/Top/Money \"999K\"", output.Shown("Canvas/Top/Money"));
         Assert.Equal("World/Boxes/Box(Clone) sprite=box_normal at (0, 0)", output.Shown("World/Boxes/Box(Clone)"));
