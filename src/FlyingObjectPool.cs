@@ -34,6 +34,9 @@ public class FlyingObjectPool : MonoBehaviour {
                 }
             }
         }
+        // Only the objects that flew will reach; with none idle the experience is added at once.
+        total -= _amount - 1;
+        CheckIfAllReach (ref total, _experience);
     }
 
     public void FlyBezier (Vector3 _origin, Vector3 _destination, int _amount, Vector2 _size, Sprite _sprite, int _experience, bool _spin = false) {
@@ -50,6 +53,9 @@ public class FlyingObjectPool : MonoBehaviour {
                 }
             }
         }
+        // Only the objects that flew will reach; with none idle the experience is added at once.
+        total -= _amount - 1;
+        CheckIfAllReach (ref total, _experience);
     }
 
     private void CheckIfAllReach (ref int _total, int _experience) {

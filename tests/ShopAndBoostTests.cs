@@ -47,8 +47,9 @@ public class ShopAndBoostTests
         Assert.Null(maxed.Output.Shown("Canvas/Upgrades/BetterBox/Locked"));
 
         var (output, prefs) = Start.Play(open + "click Canvas/Upgrades/BetterBox/Buy\nwait 0.5\nshow Canvas/Upgrades/BetterBox\nshow Canvas/Top/Money\n"
-            + "click Canvas/Upgrades/Close\nshow World/Mergers\n",
-            Start.DoneWith(new { MONEY_VALUE = "6.00", MONEY_ALPHABET_LVL = 2, HIGHEST_MERGER = 5, SLOT_1 = "MERGER_1", SLOT_2 = "NORMAL_1" }));
+            + "click Canvas/Upgrades/Close\nshow World/Mergers\nwait 1.5\n",
+            Start.DoneWith(new { MONEY_VALUE = "6.00", MONEY_ALPHABET_LVL = 2, HIGHEST_MERGER = 5, LEVEL = 3, SLOT_1 = "MERGER_1", SLOT_2 = "NORMAL_1",
+                SLOT_3 = "MERGER_1", SLOT_4 = "MERGER_1", SLOT_5 = "MERGER_1", SLOT_6 = "MERGER_1", SLOT_7 = "MERGER_1", SLOT_8 = "MERGER_1" }));
         Assert.Contains("Canvas/Upgrades/BetterBox/Buy/Cost \"5.00M\"", output);
         Assert.Equal("Canvas/Upgrades/BetterBox/Description \"New boxes hold level 3 bags\"", output.Shown("Canvas/Upgrades/BetterBox/Description"));
         Assert.Equal("Canvas/Upgrades/BetterBox/Locked \"Reach Level 6 bag to upgrade\"", output.Shown("Canvas/Upgrades/BetterBox/Locked"));
@@ -56,6 +57,7 @@ public class ShopAndBoostTests
         Assert.StartsWith("World/Mergers/2#1 sprite=bag at (-2, 0)", output.Shown("World/Mergers/2#1"));
         Assert.Equal(1, (int)prefs["BETTER_BOX_UPGRADE"]);
         Assert.Equal("NORMAL_2", (string)prefs["SLOT_2"]);
+        Assert.Equal(14, (int)prefs["EXPERIENCE"]);
     }
 
     [Fact]
