@@ -231,6 +231,10 @@ public class MergerDatabase : JsonDatabase<Merger>
                     return correctData;
                 }
             }
+            if (correctData != null)
+            {
+                return correctData;
+            }
         }
         MyDebug.LogWarning("[ItemDatabase.cs] Item with unlocked level " + _unlockedLevel + " not found.");
         return null;

@@ -150,6 +150,9 @@ public class ServiceRuleTests
         Assert.Equal(-1, mergers.GetHighestAvailableMergerLevelToPurchase(0));
         Assert.Equal(5, mergers.GetMergerPurchaseUnlockLevel(2));
         Assert.Equal(-1, mergers.GetMergerPurchaseUnlockLevel(40));
+        var capped = InProcess.Make<MergerDatabase>("jsonDataFileName", "Mergers");
+        foreach (var merger in capped.datas) merger.unlockLevel = Math.Min(merger.unlockLevel, 39);
+        Assert.Equal(39, capped.GetMergerByUnlockedLevel(39).level);
 
         var cameras = InProcess.Make<CameraPositionDatabase>("jsonDataFileName", "CameraPositions");
         Assert.Same(cameras.datas[36].data_16_9, cameras.GetCameraPositionData_16_9(50));
