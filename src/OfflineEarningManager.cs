@@ -57,7 +57,8 @@ public class OfflineEarningManager : MonoBehaviour
         {
             if (DateTime.Now > lastOfflineClaimTimeDT)
             {
-                if (DateTime.TryParse(MyPlayerPrefs.LastOfflineShutdownTime, out DateTime lastOfflineShutdownTimeDT))
+                if (DateTime.TryParse(MyPlayerPrefs.LastOfflineShutdownTime, out DateTime lastOfflineShutdownTimeDT)
+                    && lastOfflineShutdownTimeDT > lastOfflineClaimTimeDT)
                 {
                     TimeSpan elapsedTimeSinceLastShutdown = DateTime.Now - lastOfflineShutdownTimeDT -
                         TimeSpan.FromMinutes(minutesWithoutOfflineEarning);

@@ -118,8 +118,9 @@ public class MetaTests
         Assert.Contains("[notifications] 99999 scheduled in 08:00:00: Get 72.0K coins now! | You have earned 72.0K coins. Collect them now.", output);
         Assert.Contains("[notifications] 99999 cancelled", output);
 
-        var capped = Start.Play("wait 2.5\nshow Canvas/OfflineEarning/Panel/Amount\n", Start.DoneWith(new { MPS_VALUE = "10.0", LAST_OFFLINE_SHUTDOWN_TIME = Ago(5), LAST_OFFLINE_CLAIM_TIME = Ago(6) }));
+        var capped = Start.Play("wait 2.5\nshow Canvas/OfflineEarning/Panel/Amount\nclick Canvas/OfflineEarning/Panel/LetsGo\nfocus on\nwait 0.5\nshow Canvas/Top/Money\n", Start.DoneWith(new { MPS_VALUE = "10.0", LAST_OFFLINE_SHUTDOWN_TIME = Ago(5), LAST_OFFLINE_CLAIM_TIME = Ago(6) }));
         Assert.Equal("Canvas/OfflineEarning/Panel/Amount \"72.0K\"", capped.Output.Shown("Canvas/OfflineEarning/Panel/Amount"));
+        Assert.Equal("Canvas/Top/Money \"72.0K\"", capped.Output.Shown("Canvas/Top/Money"));
     }
 
     [Fact]
