@@ -44,6 +44,7 @@ public class ShopPanelListing : MonoBehaviour
 
         highestMergerLevel = MyPlayerPrefs.HighestMergerLevel;
 
+        if (merger == null) return;
         CheckAvailability();
         UpdateMergerIconSprite();
     }
@@ -81,6 +82,7 @@ public class ShopPanelListing : MonoBehaviour
 
         price = _merger.price * Mathf.Pow(purchaseCountMultiplier, MyPlayerPrefs.LoadShopData(merger.level));
         priceText.text = price.ToString_0GC(true);
+        CheckAvailability();
     }
 
     public void CheckAvailability()
