@@ -14,6 +14,11 @@ public class ActiveOnLevelUp : MonoBehaviour
         objectToActive.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        PlayerLevel.OnValueChanged -= OnValueChanged_Handler;
+    }
+
     void OnValueChanged_Handler(int value)
     {
         objectToActive.SetActive(true);

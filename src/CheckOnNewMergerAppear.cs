@@ -25,6 +25,12 @@ public class CheckOnNewMergerAppear : MonoBehaviour
         ShelfSlotBehavior.Subscribe_OnMerged(ShelfSlot_OnMerged_Handler);
     }
 
+    private void OnDestroy()
+    {
+        Unsubscribe_OnNewMergerUnlocked(OnNewMergerUnlocked_Handler);
+        ShelfSlotBehavior.Unsubscribe_OnMerged(ShelfSlot_OnMerged_Handler);
+    }
+
     private void ShelfSlot_OnMerged_Handler(object sender, OnMergedArgs args)
     {
         if (args.resultMerger.level > MyPlayerPrefs.HighestMergerLevel)

@@ -14,6 +14,11 @@ public class ExperienceFlyingObjectManager : MonoBehaviour
         ShelfSlotBehavior.Subscribe_OnMerged(ShelfSlot_OnMerged_Handler);
     }
 
+    private void OnDestroy()
+    {
+        ShelfSlotBehavior.Unsubscribe_OnMerged(ShelfSlot_OnMerged_Handler);
+    }
+
     #region Event Handler.
 
     private void OnMergerSpawned_Handler(object sender, OnMergedArgs args)

@@ -9,6 +9,11 @@ public class ExperienceParticle : MonoBehaviour
         PlayerExperience.Subscribe_OnValueChanged(PlayerExperience_OnValueChanged_Handler);
     }
 
+    private void OnDestroy()
+    {
+        PlayerExperience.Unsubscribe_OnValueChanged(PlayerExperience_OnValueChanged_Handler);
+    }
+
     private void Play()
     {
         experienceParticle.Play();

@@ -59,6 +59,11 @@ public class GameCameraResizer : MonoBehaviour
         UpdateCamera();
     }
 
+    private void OnDestroy()
+    {
+        PlayerLevel.OnValueChanged -= PlayerLevel_OnValueChanged_Handler;
+    }
+
     private void SetCamera()
     {
         transform.position = CameraPosition;

@@ -253,6 +253,7 @@ public class TutorialManager : MonoBehaviour
             bottomUiOtherButtons[j].SetActive(true);
         }
 
+        ShelfSlotBehavior.Unsubscribe_OnMerged(Tutorial4Complete_Handler);
         MergeTutorialCompleted();
 
         Time.timeScale = 1;
