@@ -55,7 +55,9 @@ public class ScreenshotManager : MonoBehaviour
         // Waiting for end of frame lets the changed objects render before the pixels are read.
         yield return new WaitForEndOfFrame();
         
-        NativeGallery.SaveImageToGallery(TakeScreenshot(), photoAlbumName, "Screenshot {0}.png");
+        Texture2D screenshotTexture = TakeScreenshot();
+        NativeGallery.SaveImageToGallery(screenshotTexture, photoAlbumName, "Screenshot {0}.png");
+        Destroy(screenshotTexture);
         yield return new WaitForEndOfFrame();
 
         PostScreenshotActions();
