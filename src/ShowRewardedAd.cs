@@ -12,10 +12,11 @@ public class ShowRewardedAd : MonoBehaviour
     public string rewardedAdCaseId;
     private AdMobService admob;
     /// <summary>
-    /// Static, so shared by all instances; whichever instance updates first after the close handles
-    /// the reward.
+    /// Static, so shared by all instances; only the instance that asked for the ad handles the
+    /// reward after the close.
     /// </summary>
     private static bool adClosed, adAwaitingRewarded;
+    private static ShowRewardedAd requester;
 
     public void WatchAd()
     {
@@ -29,12 +30,13 @@ public class ShowRewardedAd : MonoBehaviour
         RewardBasedVideoAd rewardBasedVideoAd = admob.GetRewardedAd();
         rewardBasedVideoAd.OnAdRewarded += CheatAdCrash_OnRewarded;
         rewardBasedVideoAd.OnAdClosed += CheatAdCrash_OnClosed;
+        requester = this;
         admob.ShowRewardBasedVideoAd(rewardedAdCaseId, OnAdClosedHandler);
     }
 
     private void Update()
     {
-        if (adClosed)
+        if (adClosed && requester == this)
         {
             if (adAwaitingRewarded)
             {

@@ -2,7 +2,8 @@
  * The game scene built by the start, loaded in this process, for what a caller, a held touch or a
  * paid store or the real clock reach and the start's commands cannot: ShelfController.SpawnMerger
  * (and onto a full shelf), the highlight and cursor while dragging, a store purchase shortening
- * the idle box, and a buff running out while its panel is open.
+ * the idle box, a buff running out while its panel is open, and a rewarded ad going to the button
+ * that asked for it while another buff's panel is open too.
  */
 using System;
 using System.Linq;
@@ -44,6 +45,12 @@ public class GameSceneTests
             Assert.Equal(0, At("Canvas/DoubleGold/Bar").GetComponent<Image>().fillAmount);
             Assert.Equal("Watch an ad for double gold", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
             Assert.Equal("double_gold", At("Canvas/Bottom/DoubleGold").GetComponent<Image>().sprite.name);
+            At("Canvas/AutoMerge").SetActive(true);
+            At("Canvas/AutoMerge/Watch").GetComponent<Button>().onClick.Invoke();
+            InProcess.Frames(10);
+            Assert.Equal("Auto merge is on!", At("Canvas/AutoMerge/Title").GetComponent<Text>().text);
+            Assert.Equal("Watch an ad for double gold", At("Canvas/DoubleGold/Title").GetComponent<Text>().text);
+            At("Canvas/AutoMerge").SetActive(false);
             At("Canvas/DoubleGold").SetActive(false);
 
             double perSecond = PlayerMoneyPerSecond.Value;
