@@ -165,6 +165,7 @@ public class AdMobService : MonoBehaviour
         interstitialAd.OnAdLoaded += delegate {MyDebug.Log("Interstitial load successful: " + _caseId); };
         interstitialAd.OnAdFailedToLoad += delegate(object obj, AdFailedToLoadEventArgs sender) {
             MyDebug.Log("Interstitial load fail : " + sender.Message);
+            interstitialAd.Destroy();
             RequestInterstitialAd(_caseId);
         };
         interstitialAd.OnAdClosed += delegate { MyDebug.Log("Interstitial closed : " + _caseId); };
@@ -255,6 +256,7 @@ public class AdMobService : MonoBehaviour
         }
 
         bannerAdInstanceByCaseId[_caseId].Destroy();
+        bannerAdInstanceByCaseId.Remove(_caseId);
     }
 
     private void CreateAndLoadRewardedAd(string _caseId)

@@ -112,6 +112,7 @@ public class ServiceRuleTests
         Assert.Contains("[ads] interstitial interstitial-good shown", printed);
         Assert.Contains("Interstitial closed : GOOD", printed);
         Assert.True(printed.Split("Interstitial load fail : Invalid ad unit id").Length > 3);
+        Assert.Contains("[ads] interstitial  destroyed", printed);
         Assert.False(loading.activeSelf);
         Assert.True(notLoaded);
         UnityEngine.Object.Destroy(ads.gameObject);
