@@ -90,6 +90,7 @@ public class AchievementListing : MonoBehaviour
         if (rewardMerger != null)
         {
             iconImage.sprite = rewardMerger.limitedSprite;
+            iconImage.enabled = true;
         }
         else
         {

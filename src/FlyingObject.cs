@@ -79,7 +79,7 @@ public class FlyingObject : MonoBehaviour {
         float i = 0.0f;
         float rate = 1.0f / duration;
         while (i < 1.0f) {
-            i += Time.unscaledDeltaTime * rate;
+            i = Mathf.Min (1.0f, i + Time.unscaledDeltaTime * rate);
             _rectTransform.position = Mathf.Pow (1 - i, 2) * _origin + 2 * (1 - i) * i * _midPos + Mathf.Pow (i, 2) * _destination;
             yield return null;
         }

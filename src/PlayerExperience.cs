@@ -15,7 +15,7 @@ public static class PlayerExperience
 		set
 		{
 			if (PlayerLevel.IsMaxed) return;
-			var oldValue = experience;
+			var oldValue = Value;
 			experience = value;
 
 			var change = experience - oldValue;

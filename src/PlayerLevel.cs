@@ -30,7 +30,7 @@ public static class PlayerLevel
 				Debug.LogWarning("Level is decreased. Unwanted behaviour.");
 				return;
 			}
-			var oldValue = level;
+			var oldValue = Value;
 			level = value;
 			MyPlayerPrefs.SaveLevel(level);
 			OnValueChanged?.Invoke(level - oldValue);
