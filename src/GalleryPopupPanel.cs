@@ -213,7 +213,7 @@ public class GalleryPopupPanel : MonoBehaviour
     public void Show(Merger merger, bool isFacebookLimited = false)
     {
         if(mergerDb == null)
-            mergerDb = (MergerDatabase)(object)JsonDatabase<Merger>.Instance;
+            mergerDb = (MergerDatabase)JsonDatabase<Merger>.Instance;
 
         if (merger == null)
             return;

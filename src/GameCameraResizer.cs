@@ -54,7 +54,7 @@ public class GameCameraResizer : MonoBehaviour
 
     private void Start()
     {
-        cameraPositionDb = (CameraPositionDatabase)(object)JsonDatabase<CameraPosition>.Instance;
+        cameraPositionDb = (CameraPositionDatabase)JsonDatabase<CameraPosition>.Instance;
         PlayerLevel.OnValueChanged += PlayerLevel_OnValueChanged_Handler;
         UpdateCamera();
     }
@@ -83,13 +83,11 @@ public class GameCameraResizer : MonoBehaviour
 	{
 		float i = 0;
 		float rate = 1 / _lerpDuration;
-        Transform _objectTransform = _transform;
-        var camera = _camera;
-        
+
 		while (i < 1f) {
 			i += Time.deltaTime * rate;
-            _objectTransform.position = Vector3.Lerp (_origin, _destination, Mathf.SmoothStep (0f, 1f, i));
-            camera.orthographicSize = Mathf.Lerp(_oriSize, _targetSize, Mathf.SmoothStep(0f, 1f, i));
+            _transform.position = Vector3.Lerp (_origin, _destination, Mathf.SmoothStep (0f, 1f, i));
+            _camera.orthographicSize = Mathf.Lerp(_oriSize, _targetSize, Mathf.SmoothStep(0f, 1f, i));
 			yield return null;
 		}
 

@@ -173,12 +173,10 @@ public class MergeInputManager : MonoBehaviour
 		var i = 0.0f;
 		var rate = 1.0f / _lerpDuration;
 
-		var objectTransform = _transform;
-
 		while (i < 1.0f)
 		{
 			i += Time.unscaledDeltaTime * rate;
-			objectTransform.position = Vector3.Lerp(_origin, _destination, Mathf.SmoothStep(0.0f, 1.0f, i));
+			_transform.position = Vector3.Lerp(_origin, _destination, Mathf.SmoothStep(0.0f, 1.0f, i));
 			yield return null;
 		}
 		_lerpDone?.Invoke();

@@ -95,12 +95,11 @@ public class ShelfSlotBehavior : MonoBehaviour
     {
         float i = 0.0f;
         float rate = 1.0f / _lerpDuration;
-        Transform _objectTransform = _transform;
 
         while (i < 1.0f)
         {
             i += Time.unscaledDeltaTime * rate;
-            _objectTransform.position = Vector3.Lerp(_origin, _destination, Mathf.SmoothStep(0, 1, i));
+            _transform.position = Vector3.Lerp(_origin, _destination, Mathf.SmoothStep(0, 1, i));
             yield return null;
         }
 
@@ -111,12 +110,11 @@ public class ShelfSlotBehavior : MonoBehaviour
     {
         float i = 0.0f;
         float rate = 1.0f / _lerpDuration;
-        Transform _objectTransform = _transform;
 
         while (i < 1.0f)
         {
             i += Time.unscaledDeltaTime * rate;
-            _objectTransform.localScale = Vector3.Lerp(_origin, _destination, Mathf.SmoothStep(0, 1, i));
+            _transform.localScale = Vector3.Lerp(_origin, _destination, Mathf.SmoothStep(0, 1, i));
             yield return null;
         }
 

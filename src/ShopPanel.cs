@@ -26,7 +26,7 @@ public class ShopPanel : MonoBehaviour
         {
             if (mergers[i].unlockLevel <= ((MergerDatabase)JsonDatabase<Merger>.Instance).GetMaxLevel())
             {
-                GameObject _listing = Instantiate(listingPrefabs, listingParent).gameObject;
+                GameObject _listing = Instantiate(listingPrefabs, listingParent);
                 _listing.GetComponent<ShopPanelListing>().Spawn(mergers[i], buttonEnabledSprite, buttonDisabledSprite);
             }
         }
