@@ -129,8 +129,8 @@ public class AdMobService : MonoBehaviour
 
         rewardBasedVideoAd.OnAdStarted += delegate { MyDebug.Log("Rewarded ad started."); };
         rewardBasedVideoAd.OnAdOpening += delegate { MyDebug.Log("Rewarded ad opening."); };
-        rewardBasedVideoAd.OnAdFailedToLoad += delegate (object obj, AdFailedToLoadEventArgs sender) {
-            MyDebug.Log("Rewarded ad failed to load. " + sender.Message);
+        rewardBasedVideoAd.OnAdFailedToLoad += delegate (object sender, AdFailedToLoadEventArgs args) {
+            MyDebug.Log("Rewarded ad failed to load. " + args.Message);
             failedToLoad = true;
         };
         rewardBasedVideoAd.OnAdLoaded += delegate { MyDebug.Log("Rewarded ad loaded."); failedToLoad = false; };
@@ -163,8 +163,8 @@ public class AdMobService : MonoBehaviour
         InterstitialAd interstitialAd = new InterstitialAd(adId);
 
         interstitialAd.OnAdLoaded += delegate {MyDebug.Log("Interstitial load successful: " + _caseId); };
-        interstitialAd.OnAdFailedToLoad += delegate(object obj, AdFailedToLoadEventArgs sender) {
-            MyDebug.Log("Interstitial load fail : " + sender.Message);
+        interstitialAd.OnAdFailedToLoad += delegate(object sender, AdFailedToLoadEventArgs args) {
+            MyDebug.Log("Interstitial load fail : " + args.Message);
             interstitialAd.Destroy();
             RequestInterstitialAd(_caseId);
         };

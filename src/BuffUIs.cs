@@ -96,7 +96,7 @@ public abstract class Buff : MonoBehaviour
 
     #endregion
 
-    private bool AllNotZero(params int[] numbers)
+    private bool AnyNotZero(params int[] numbers)
     {
         foreach (var num in numbers)
         {
@@ -110,7 +110,7 @@ public abstract class Buff : MonoBehaviour
 
     public void AddBuffTime()
     {
-        if(!AllNotZero(buffHour, buffMinute, buffSecond)) { return; }
+        if(!AnyNotZero(buffHour, buffMinute, buffSecond)) { return; }
 
         buffEndTime = DateTime.UtcNow.Add(TotalDuration);
         buffActive = true;

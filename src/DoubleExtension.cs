@@ -70,7 +70,7 @@ public static class DoubleExtension
         }
         else
         {
-            // 12345: exponent 4, thousandCount 1, rem 3, so 12.345 is formatted as "12.3K".
+            // 12345: exponent 4, thousandCount 1, thousandExponent 3, so 12.345 is formatted as "12.3K".
             int exponent = d.Exponent();
             int thousandCount = exponent / 3;
 
@@ -78,8 +78,8 @@ public static class DoubleExtension
             if (thousandCount < LevelSuffixes.Length)
             {
                 // The exponent rounded down to a multiple of 3.
-                int rem = exponent - exponent % 3;
-                double numberInThousand = d / Math.Pow(10, rem);
+                int thousandExponent = exponent - exponent % 3;
+                double numberInThousand = d / Math.Pow(10, thousandExponent);
                 SetupSbBasedOnValue(sb, numberInThousand);
 
                 if (useSuffix)
@@ -96,9 +96,9 @@ public static class DoubleExtension
 
     public static string Suffix(this double d)
     {
-        int tdc = d.NumberLevel();
-        if (tdc > 0 && tdc <= LevelSuffixes.Length)
-            return LevelSuffixes[tdc - 1];
+        int numberLevel = d.NumberLevel();
+        if (numberLevel > 0 && numberLevel <= LevelSuffixes.Length)
+            return LevelSuffixes[numberLevel - 1];
         return "";
     }
 

@@ -38,22 +38,22 @@ public class Pooling<T> : MonoBehaviour
     {
         if (unused.Count > 0)
         {
-            T type = unused[0];
-            used.Add(type);
-            unused.Remove(type);
-            return type;
+            T item = unused[0];
+            used.Add(item);
+            unused.Remove(item);
+            return item;
         }
         else
         {
-            T type = CreatePrefab().GetComponent<T>();
-            used.Add(type);
-            return type;
+            T item = CreatePrefab().GetComponent<T>();
+            used.Add(item);
+            return item;
         }
     }
 
-    public void Release(T type)
+    public void Release(T item)
     {
-        used.Remove(type);
-        unused.Add(type);
+        used.Remove(item);
+        unused.Add(item);
     }
 }

@@ -229,17 +229,17 @@ public class S_Firebase : MonoBehaviour
 	/// For id "5" the event name is "unlock_bag_5"; the other Log methods follow the same
 	/// queue-or-log pattern with their own prefixes.
 	/// </summary>
-	public void LogMergerUnlocked(string _mergerName)
+	public void LogMergerUnlocked(string _mergerId)
 	{
 		if (!firebaseInitialized)
 		{
 			MyDebug.Log("Fire Base Initialize FAIL!, fail to log Merger Unlocked Event");
-			delayEventList.Add("unlock_bag_" + _mergerName);
+			delayEventList.Add("unlock_bag_" + _mergerId);
 
 			return;
 		}
 
-		FirebaseAnalytics.LogEvent("unlock_bag_" + _mergerName);
+		FirebaseAnalytics.LogEvent("unlock_bag_" + _mergerId);
 	}
 
 	public void LogIAPPurchased(string _productId)

@@ -219,10 +219,10 @@ public class ShelfController : MonoBehaviour
                 if (mergerObj == null)
                 {
                     //update box
-                    MergerBoxBehaviour merger = slot.currentMergerBox;
-                    if(merger == null)
+                    MergerBoxBehaviour mergerBox = slot.currentMergerBox;
+                    if(mergerBox == null)
                         continue;
-                    MergerBehavior mergerBehaviour = merger.GetBoxMerger();
+                    MergerBehavior mergerBehaviour = mergerBox.GetBoxMerger();
                     if (mergerBehaviour.merger.level == args.newLevel)
                     {
                         mergerBehaviour.Setup(mergerDb.GetMergerByLevel(args.newLevel + 1));
@@ -295,8 +295,8 @@ public class ShelfController : MonoBehaviour
         }
         if(firstSlot != null && secondSlot != null)
         {
-            var speed = .5f;
-            firstSlot.DelayLevelUp(secondSlot.currentMergerObj.GetComponent<MergerBehavior>().merger.level + 1, speed);
+            var delay = .5f;
+            firstSlot.DelayLevelUp(secondSlot.currentMergerObj.GetComponent<MergerBehavior>().merger.level + 1, delay);
             secondSlot.AutoMerging(secondSlot, secondSlot.currentMergerObj, firstSlot.transform.position);
         }
     }
@@ -435,11 +435,11 @@ public class ShelfController : MonoBehaviour
         if(HasEmptySlot){
             ShelfSlotBehavior slot = RandomOpenSlot;
             int lowLimit = 2 - 1;
-            int itemLowerlimit = MyPlayerPrefs.HighestMergerLevel - freeGiftMaxRange;
-            int itemUpperLimit = itemLowerlimit - freeGiftMinRangeFromMax;
-            itemLowerlimit = Math.Max(lowLimit, itemLowerlimit);
+            int itemUpperLimit = MyPlayerPrefs.HighestMergerLevel - freeGiftMaxRange;
+            int itemLowerLimit = itemUpperLimit - freeGiftMinRangeFromMax;
             itemUpperLimit = Math.Max(lowLimit, itemUpperLimit);
-            Merger merger = mergers[UnityEngine.Random.Range(itemUpperLimit, itemLowerlimit)];
+            itemLowerLimit = Math.Max(lowLimit, itemLowerLimit);
+            Merger merger = mergers[UnityEngine.Random.Range(itemLowerLimit, itemUpperLimit)];
 
             SpawnBoxOnSlot(slot, BoxType.Free, merger);
             Invoke_OnBoxSpawn(slot);

@@ -45,7 +45,7 @@ public class SwipeDetect
 
         // Previous (0,0), current (30,80): vertical 80 beats both 50 and 30, so OnSwipeUp fires;
         // equal movement on both axes fires nothing.
-        if (VerticalMove() > swipeThreshold && VerticalMove() > HorizontalValMove())
+        if (VerticalMove() > swipeThreshold && VerticalMove() > HorizontalMove())
         {
             // Swipe up
             if (currentPos.y - previousPos.y > 0)
@@ -60,7 +60,7 @@ public class SwipeDetect
                     OnSwipeDown();
             }
         }
-        else if (HorizontalValMove() > swipeThreshold && HorizontalValMove() > VerticalMove())
+        else if (HorizontalMove() > swipeThreshold && HorizontalMove() > VerticalMove())
         {
             // Swipe right
             if (currentPos.x - previousPos.x > 0)
@@ -85,7 +85,7 @@ public class SwipeDetect
         return Mathf.Abs(currentPos.y - previousPos.y);
     }
 
-    private float HorizontalValMove()
+    private float HorizontalMove()
     {
         return Mathf.Abs(currentPos.x - previousPos.x);
     }
