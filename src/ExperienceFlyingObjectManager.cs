@@ -48,8 +48,8 @@ public class ExperienceFlyingObjectManager : MonoBehaviour
     {
         var parent = parentCanvas.transform as RectTransform;
         Vector3 screenPos = Camera.main.WorldToScreenPoint(worldPos);
-        Vector2 temp;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(parent, screenPos, parentCanvas.worldCamera, out temp);
-        return parentCanvas.transform.TransformPoint(temp);
+        Vector2 localPoint;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(parent, screenPos, parentCanvas.worldCamera, out localPoint);
+        return parentCanvas.transform.TransformPoint(localPoint);
     }
 }

@@ -95,7 +95,7 @@ public class GameCameraResizer : MonoBehaviour
         OnCameraResized?.Invoke(this, EventArgs.Empty);
 	}
 
-    private void PlayerLevel_OnValueChanged_Handler(int _int)
+    private void PlayerLevel_OnValueChanged_Handler(int _valueChange)
     {
         UpdateCamera();
     }

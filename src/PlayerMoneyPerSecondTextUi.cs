@@ -29,8 +29,8 @@ public class PlayerMoneyPerSecondTextUi : MonoBehaviour
     }
     private void UpdateUiToLatestMoneyValue()
     {
-        double m = PlayerMoneyPerSecond.Value * (doubleGoldBuff.IsActive ? 2 : 1);
-        uiText.text = m.ToString_0GC(true);
+        double moneyPerSecond = PlayerMoneyPerSecond.Value * (doubleGoldBuff.IsActive ? 2 : 1);
+        uiText.text = moneyPerSecond.ToString_0GC(true);
     }
     
     private void OnBuffStateChanged_Handler(object sender, OnBuffStateChangedArgs args)

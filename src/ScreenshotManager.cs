@@ -21,12 +21,12 @@ public class ScreenshotManager : MonoBehaviour
     /// Active states saved before the capture, parallel to the two object arrays, so the restore
     /// puts each object back as it was.
     /// </summary>
-    private bool[] goStates, goStates2;
+    private bool[] deactivateOnScreenshotStates, activateOnScreenshotStates;
 
     private void Start()
     {
-        goStates = new bool[deactivateOnScreenshotObjs.Length];
-        goStates2 = new bool[activateOnScreenshotObjs.Length];
+        deactivateOnScreenshotStates = new bool[deactivateOnScreenshotObjs.Length];
+        activateOnScreenshotStates = new bool[activateOnScreenshotObjs.Length];
     }
 
     public void Screenshot()
@@ -84,13 +84,13 @@ public class ScreenshotManager : MonoBehaviour
     {
         for (int i = 0; i < deactivateOnScreenshotObjs.Length; i++)
         {
-            goStates[i] = deactivateOnScreenshotObjs[i].activeSelf;
+            deactivateOnScreenshotStates[i] = deactivateOnScreenshotObjs[i].activeSelf;
             deactivateOnScreenshotObjs[i].SetActive(false);
         }
 
         for (int i = 0; i < activateOnScreenshotObjs.Length; i++)
         {
-            goStates2[i] = activateOnScreenshotObjs[i].activeSelf;
+            activateOnScreenshotStates[i] = activateOnScreenshotObjs[i].activeSelf;
             activateOnScreenshotObjs[i].SetActive(true);
         }
     }
@@ -99,12 +99,12 @@ public class ScreenshotManager : MonoBehaviour
     {
         for (int i = 0; i < deactivateOnScreenshotObjs.Length; i++)
         {
-            deactivateOnScreenshotObjs[i].SetActive(goStates[i]);
+            deactivateOnScreenshotObjs[i].SetActive(deactivateOnScreenshotStates[i]);
         }
 
         for (int i = 0; i < activateOnScreenshotObjs.Length; i++)
         {
-            activateOnScreenshotObjs[i].SetActive(goStates2[i]);
+            activateOnScreenshotObjs[i].SetActive(activateOnScreenshotStates[i]);
         }
     }
 }

@@ -241,7 +241,7 @@ public class ShelfController : MonoBehaviour
         }
         UpdateSurpriseGiftRange();
     }
-    void PlayerLevel_OnValueChanged_Handler(int _int){
+    void PlayerLevel_OnValueChanged_Handler(int _valueChange){
         UpdateShelves();
     }
     void ShelfSlot_OnMerged_Handler(object sender, OnMergedArgs args){
